@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using ObjectiveType = ObjectiveHolder.ObjectiveGroupType;
 
 public class EggUnlockGUIHelper : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using VersusCash2;
 
 
 /// <summary>

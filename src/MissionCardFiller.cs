@@ -1,5 +1,7 @@
 using System.Collections;
 using UnityEngine;
+using RewardType = ObjectiveHolder.RewardTypes;
+using ObjectiveType = ObjectiveHolder.ObjectiveGroupType;
 
 public class MissionCardFiller : MonoBehaviour
 {

@@ -16,7 +16,7 @@ public class TutorialManager : MonoBehaviour {
 
     void startGame()
     {
-        Instantiate(Managers);
+        DontDestroyOnLoad(Instantiate(Managers));
         if (FromInGameTutorial)
         {
             TutorialInAction = true;

@@ -1,0 +1,90 @@
+// The engine's part: starts the game at build index 0, runs frames on a simulated clock and feeds the commands
+// a player would give (clicks, taps, keys, the app going to the background).
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+namespace Host
+{
+    public class GameHost
+    {
+        public const float FrameTime = 1f / 30;
+        public bool Quit { get; private set; }
+
+        /// <summary>Starts a fresh process's worth of game with the save kept in saveFolder.</summary>
+        public GameHost(string saveFolder, int? seed = null)
+        {
+            Engine.DataPath = saveFolder;
+            Engine.Reset(typeof(TutorialManager).Assembly);
+            if (seed != null) UnityEngine.Random.InitState(seed.Value);
+            string data = AppContext.BaseDirectory;
+            Engine.ResourceFolder = Path.Combine(data, "Resources");
+            Scenes.Register(data);
+            Engine.LoadNow("LoadingFromMenuToGame");
+        }
+
+        public void Wait(float seconds)
+        {
+            int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
+            for (int i = 0; i < frames && !Engine.QuitRequested; i++) Engine.Frame(FrameTime);
+        }
+
+        public static GameObject Find(string name) =>
+            Engine.SceneObjects().Where(g => g.name == name && g.activeInHierarchy).OrderBy(g => g.GetComponent<UIEventListener>() == null).FirstOrDefault();
+
+        /// <summary>Runs one command line; returns false when the line is not a command.</summary>
+        public bool Execute(string line)
+        {
+            var parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
+            string arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0].ToLowerInvariant())
+            {
+                case "click":
+                    var g = Find(arg);
+                    if (g == null) { Console.WriteLine("> nothing active named " + arg); Wait(FrameTime); return true; }
+                    Engine.Click(g);
+                    Wait(FrameTime);
+                    return true;
+                case "tap":
+                    var xy = arg.Split(' ').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                    Input.SetTouch(new Touch { position = new Vector2(xy[0], xy[1]), phase = TouchPhase.Began, tapCount = 1 });
+                    Wait(FrameTime);
+                    return true;
+                case "key":
+                    Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                    Wait(FrameTime);
+                    return true;
+                case "wait":
+                    Wait(float.Parse(arg, CultureInfo.InvariantCulture));
+                    return true;
+                case "pause":
+                case "resume":
+                    Engine.ApplicationPause(parts[0] == "pause");
+                    Wait(FrameTime);
+                    return true;
+                case "show":
+                    Console.WriteLine(Show());
+                    Wait(FrameTime);
+                    return true;
+                case "quit":
+                    Quit = true;
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>The scene, every active label's text and every clickable object's name.</summary>
+        public static string Show()
+        {
+            var objs = Engine.SceneObjects().Where(g => g.activeInHierarchy).ToList();
+            var labels = objs.SelectMany(g => g.GetComponents<UILabel>()).Where(l => l.enabled && !string.IsNullOrEmpty(l.text));
+            var clickable = objs.Where(g => g.GetComponent<UIEventListener>() != null || g.GetComponents<MonoBehaviour>().Any(m => Engine.Handles(m, "OnClick") || Engine.Handles(m, "OnPress")));
+            return "scene: " + Application.loadedLevelName + " (time " + Time.time.ToString("F1", CultureInfo.InvariantCulture) + ")\n" +
+                string.Concat(labels.Select(l => "  label " + l.name + ": " + l.text.Replace("\n", " | ") + "\n")) +
+                "  clickable: " + string.Join(", ", clickable.Select(c => c.name).Distinct());
+        }
+    }
+}
