@@ -84,7 +84,14 @@ namespace Host
             var clickable = objs.Where(g => g.GetComponent<UIEventListener>() != null || g.GetComponents<MonoBehaviour>().Any(m => Engine.Handles(m, "OnClick") || Engine.Handles(m, "OnPress")));
             return "scene: " + Application.loadedLevelName + " (time " + Time.time.ToString("F1", CultureInfo.InvariantCulture) + ")\n" +
                 string.Concat(labels.Select(l => "  label " + l.name + ": " + l.text.Replace("\n", " | ") + "\n")) +
-                "  clickable: " + string.Join(", ", clickable.Select(c => c.name).Distinct());
+                "  clickable: " + string.Join(", ", clickable.Select(c => c.name).Distinct()) + "\n" +
+                "  audio: volume " + AudioListener.volume + ", music " + Music();
+        }
+
+        static string Music()
+        {
+            var music = Singleton<MusicManager>.Instance?.GetComponent<AudioSource>();
+            return music == null || music.clip == null ? "none" : music.clip.name + (music.isPlaying ? " playing" : " stopped");
         }
     }
 }

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The top bar: gold, energy, level and the objectives tab; the fly targets for coins and energy.
+/// The top bar: the player's gold, energy and level, the objectives tab with the three current
+/// objectives, and the targets that flying coins and energy head for.
 /// </summary>
 public class TopBarGuiHandler : MonoBehaviour
 {
@@ -11,17 +12,64 @@ public class TopBarGuiHandler : MonoBehaviour
     public Transform GoldFlyEndPosL;
     public Transform EnergyFlyEndPosL;
 
+    public UILabel GoldLabel;
+    public UILabel EnergyLabel;
+    public UILabel LevelLabel;
+    public GameObject ObjectivesTab;
+    public UILabel[] ObjectiveLabels;
+
+    /// <summary>
+    /// Local y of the objectives tab when open and when closed.
+    /// </summary>
+    public float ObjectivesOpenY = -120;
+    public float ObjectivesClosedY = 0;
+
+    private bool objectivesOpen;
+
     void Awake()
     {
         GoldFlyEndPos = GoldFlyEndPosL;
         EnergyFlyEndPos = EnergyFlyEndPosL;
     }
 
+    void Update()
+    {
+        GoldLabel.text = UserManager.GoldCount.ToString();
+        EnergyLabel.text = UserManager.EnergyCount.ToString();
+        LevelLabel.text = ObjManager.CurrentLevel.ToString();
+
+        var objectives = Singleton<ObjManager>.Instance.CurrentObjectiveList;
+        for (int i = 0; i < ObjectiveLabels.Length; i++)
+        {
+            var obj = objectives != null && i < objectives.Length ? objectives[i] : null;
+            ObjectiveLabels[i].gameObject.SetActive(obj != null);
+            if (obj == null)
+            {
+                continue;
+            }
+            string text = obj.GetFormatedDescription() + " " + Singleton<ObjManager>.Instance.GetObjectiveComplitionRateText(obj);
+            if (obj.ObjectiveType == ObjectiveHolder.ObjectiveGroupType.Daily)
+            {
+                text += " " + Singleton<ObjManager>.Instance.TimeRemainingForNextDaily();
+            }
+            ObjectiveLabels[i].text = text;
+        }
+    }
+
     public void OpenObjectivesTab(bool open, float time)
     {
+        if (objectivesOpen == open)
+        {
+            return;
+        }
+        objectivesOpen = open;
+        Vector3 pos = ObjectivesTab.transform.localPosition;
+        pos.y = open ? ObjectivesOpenY : ObjectivesClosedY;
+        iTween.MoveTo(ObjectivesTab, iTween.Hash("position", pos, "islocal", true, "time", time));
     }
 
     public void ShakeObjectiveTap()
     {
+        iTween.ShakePosition(ObjectivesTab, new Vector3(0.02f, 0.02f, 0), 0.5f);
     }
 }

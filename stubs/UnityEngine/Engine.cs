@@ -26,6 +26,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
         static int deferDepth, prefabDepth;
+        static readonly Dictionary<FieldInfo, object> initialStatics = new Dictionary<FieldInfo, object>();
         static string pendingLoad;
         static float fixedAccumulator;
 
@@ -55,11 +56,13 @@ namespace UnityEngine
             Analytics.Analytics.Events.Clear(); Social.Active = new LocalLeaderboards(); AudioListener.volume = 1; Application.systemLanguage = SystemLanguage.English;
             foreach (var asm in gameAssemblies)
                 foreach (var t in asm.GetTypes().Where(t => !t.IsGenericTypeDefinition))
-                {
-                    foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
-                    t.TypeInitializer?.Invoke(null, null);
-                }
+                    foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral && !f.IsInitOnly))
+                    {
+                        // The first values seen are those of a fresh process (type initializers run once only).
+                        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                        if (!initialStatics.TryGetValue(f, out var v)) initialStatics[f] = v = f.GetValue(null);
+                        f.SetValue(null, v is Array a ? a.Clone() : v is IList l && v.GetType().IsGenericType ? Activator.CreateInstance(v.GetType(), l) : v);
+                    }
         }
 
         // ---- building scenes and prefabs ----
