@@ -31,8 +31,11 @@ namespace Host
             for (int i = 0; i < frames && !Engine.QuitRequested; i++) Engine.Frame(FrameTime);
         }
 
+        /// <summary>The active object of that name, or of that path's end ("EggCard2/Button"); listeners first.</summary>
         public static GameObject Find(string name) =>
-            Engine.SceneObjects().Where(g => g.name == name && g.activeInHierarchy).OrderBy(g => g.GetComponent<UIEventListener>() == null).FirstOrDefault();
+            Engine.SceneObjects().Where(g => g.activeInHierarchy && PathOf(g).EndsWith("/" + name)).OrderBy(g => g.GetComponent<UIEventListener>() == null).FirstOrDefault();
+
+        static string PathOf(GameObject g) => (g.transform.parent == null ? "" : PathOf(g.transform.parent.gameObject)) + "/" + g.name;
 
         /// <summary>Runs one command line; returns false when the line is not a command.</summary>
         public bool Execute(string line)

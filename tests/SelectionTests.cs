@@ -1,0 +1,80 @@
+using UnityEngine;
+using Xunit;
+using Stage = MainMenuHandler.MenuStages;
+
+namespace Tests
+{
+    public class SelectionTests
+    {
+        static Play RaceStrip(int gold, int level = 1)
+        {
+            var play = new Play(tutorialDone: true).Do("wait 6", "click LoginGuest", "wait 2");
+            UserManager.GoldCount = gold;
+            ObjManager.CurrentLevel = level;
+            return play.Do("click PlayButton", "wait 2");
+        }
+
+        [Fact]
+        public void ABoughtRaceOpensItsFightersAndABoughtFighterOpensTheFightButton()
+        {
+            var play = RaceStrip(0).Do("click ChickenCard", "wait 1");
+            Assert.Equal(Stage.EggSelect, MainMenuHandler.Instance.CurrentStage);
+            Assert.Equal("Chicken", GameObject.Find("NameLabel").GetComponent<UILabel>().text);
+            var chicken = Play.One<EggTypeManager>().EggRace[0];
+            play.Do("click EggCard0/Button", "wait 1");
+            Assert.Same(chicken.GuyList[0], UserManager.Instance.ChoosenEggGuy);
+            Assert.False(MainMenuHandler.Instance.FightButtonLocked);
+            Assert.Equal(100, MainMenuHandler.Instance.FightButton.transform.localPosition.y, 1);
+        }
+
+        [Fact]
+        public void BuyingARaceAndAFighterWithGold()
+        {
+            var play = RaceStrip(2000, level: 5).Do("click DuckCard");
+            var duck = Play.One<EggTypeManager>().EggRace[1];
+            Assert.Equal(duck.Price + " gold", YesNoHandle.Instance.PriceLabel.text);
+            play.Do("click YesButton", "wait 1");
+            Assert.True(duck.isBought);
+            Assert.Equal(2000 - duck.Price, UserManager.GoldCount);
+            Assert.Equal(Stage.EggSelect, MainMenuHandler.Instance.CurrentStage);
+            int gold = UserManager.GoldCount;
+            play.Do("click EggCard1/Button", "click YesButton", "wait 1");
+            Assert.True(duck.GuyList[1].isBought);
+            Assert.Equal(gold - duck.GuyList[1].Price, UserManager.GoldCount);
+            Assert.Same(duck.GuyList[1], UserManager.Instance.ChoosenEggGuy);
+            Assert.Equal(1, duck.LastChoosenGuyIndex);
+            play = play.Restart().Do("wait 1");
+            Assert.True(Play.One<EggTypeManager>().EggRace[1].GuyList[1].isBought);
+        }
+
+        [Fact]
+        public void TooLittleGoldTakesNothingAndOpensTheShop()
+        {
+            var play = RaceStrip(50, level: 3);
+            var duck = Play.One<EggTypeManager>().EggRace[1];
+            play.Do("click DuckCard", "wait 1");
+            Assert.False(duck.isBought);
+            Assert.Equal(50, UserManager.GoldCount);
+            Assert.False(YesNoHandle.Instance.Dialog.activeSelf);
+            Assert.True(StoreHandler.Instance.ShopPanel.activeSelf);
+            Assert.Equal((duck.Price - 50).ToString(), StoreHandler.Instance.MissingLabel.text);
+            Assert.Equal("500", StoreHandler.Instance.Cards[0].AmountLabel.text);
+        }
+
+        [Fact]
+        public void CoolingAHotFighterTakesTheEnergyAndClearsTheHeat()
+        {
+            var play = RaceStrip(0);
+            var guy = UserManager.Instance.ChoosenEggGuy;
+            guy.CurrentHeat = 1;
+            UserManager.EnergyCount = 5;
+            play.Do("click ChickenCard", "wait 1");
+            Assert.True(GameObject.Find("CoolDownButton") != null);
+            play.Do("click CoolDownButton", "wait 1");
+            Assert.Equal(0, guy.CurrentHeat);
+            Assert.Equal(5 - guy.Race.EnergyNeededToClean, UserManager.EnergyCount);
+            Assert.Null(GameObject.Find("CoolDownButton"));
+            Assert.Equal(100, MainMenuHandler.Instance.FightButton.transform.localPosition.y, 1);
+        }
+    }
+}
