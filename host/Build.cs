@@ -29,10 +29,17 @@ namespace Host
 
         public static T Add<T>(GameObject g) where T : Component => (T)Add(g, typeof(T));
 
+        /// <summary>A component the scene names itself: fields of its type elsewhere point at it.</summary>
         public static Component Add(GameObject g, Type t)
         {
-            var c = g.AddComponent(t);
+            var c = AddPart(g, t);
             made.Add(c);
+            return c;
+        }
+
+        static Component AddPart(GameObject g, Type t)
+        {
+            var c = g.AddComponent(t);
             if (c is UIButton && g.transform.childCount == 0)
             {
                 Add<UI2DSprite>(Go("Icon", g.transform));
@@ -140,10 +147,10 @@ namespace Host
             if (prefab)
             {
                 Component pc = null;
-                Prefab(name, g => { pc = Add(g, t); Wire(pc, depth + 1); });
+                Prefab(name, g => { pc = AddPart(g, t); Wire(pc, depth + 1); });
                 return pc;
             }
-            var c = Add(Go(name, parent), t);
+            var c = AddPart(Go(name, parent), t);
             Wire(c, depth + 1);
             return c;
         }

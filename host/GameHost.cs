@@ -88,7 +88,28 @@ namespace Host
             return "scene: " + Application.loadedLevelName + " (time " + Time.time.ToString("F1", CultureInfo.InvariantCulture) + ")\n" +
                 string.Concat(labels.Select(l => "  label " + l.name + ": " + l.text.Replace("\n", " | ") + "\n")) +
                 "  clickable: " + string.Join(", ", clickable.Select(c => c.name).Distinct()) + "\n" +
+                Fight() +
                 "  audio: volume " + AudioListener.volume + ", music " + Music();
+        }
+
+        /// <summary>In a fight: the banner, the eggs (where a tap reaches them on screen) and their health bars.</summary>
+        static string Fight()
+        {
+            var gm = Singleton<GameManager>.Instance;
+            if (gm == null || gm.EggObjectUser == null || Camera.main == null) return "";
+            var text = Singleton<FightTextController>.Instance?.FightTextSprite;
+            string banner = text != null && text.enabled && text.sprite2D != null ? "  banner: " + text.sprite2D.name + "\n" : "";
+            string Egg(string who, EggController e)
+            {
+                if (e == null) return "";
+                var s = Camera.main.WorldToScreenPoint(e.transform.position);
+                return string.Format(CultureInfo.InvariantCulture, "  {0} egg: screen ({1:F0}, {2:F0}), health {3:F0}/{4:F0}\n", who, s.x, s.y, e.Health, e.MaxHealth);
+            }
+            var bars = Singleton<MatchCountShowHandler>.Instance;
+            return banner + Egg("player", gm.EggControllerUser) + Egg("opponent", gm.EggControllerOpponent) +
+                string.Format(CultureInfo.InvariantCulture, "  bars: player {0:P0}, opponent {1:P0}, round {2}, time left {3:F0}\n",
+                    bars.PlayerHealthBar.getFillRate(), bars.OpponentHealthBar.getFillRate(), Singleton<MatchManager>.Instance.RoundCount,
+                    GameManager.TimeReaminingForEndOfRound);
         }
 
         static string Music()

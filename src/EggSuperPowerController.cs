@@ -603,7 +603,7 @@ public class EggSuperPowerController : MonoBehaviour
                 iTween.Hash("position", hit.point + Vector3.up, "easetype", "easeInOutSine", "time", .8f, "ignoretimescale", false));
             iTween.RotateTo(gameObject, iTween.Hash("z", 0, "easetype", "easeOutQuart", "time", .6f, "ignoretimescale", false));
         }
-        var handler = loadedResource.asset as PenguenKamikazeHandler;
+        var handler = (loadedResource.asset as GameObject).GetComponent<PenguenKamikazeHandler>();
         var spawnPos = hit.point + Vector3.up * 2;
         for (int i = 0; i < NumberOfKamikazeFighters; ++i)
         {

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the fight HUD's bars.
+/// The fight HUD: the health, combo and super bars of both eggs, the rounds each side has won, and
+/// the power button, which fires the player's super.
 /// </summary>
 public class MatchCountShowHandler : Singleton<MatchCountShowHandler>
 {
@@ -11,4 +12,25 @@ public class MatchCountShowHandler : Singleton<MatchCountShowHandler>
     public ProfileBarController OpponentHealthBar;
     public ProfileBarController OpponentHealthBarRed;
     public ProfileBarController OpponentSuperBar;
+
+    public UILabel PlayerWinsLabel;
+    public UILabel OpponentWinsLabel;
+    public UIButton PowerButton;
+
+    void Start()
+    {
+        PlayerWinsLabel.text = Singleton<MatchManager>.Instance.Player1WinCount.ToString();
+        OpponentWinsLabel.text = Singleton<MatchManager>.Instance.Player2WinCount.ToString();
+        UIEventListener.Get(PowerButton.gameObject).onClick += PowerClicked;
+    }
+
+    new void OnDestroy()
+    {
+        UIEventListener.Get(PowerButton.gameObject).onClick -= PowerClicked;
+    }
+
+    void PowerClicked(GameObject go)
+    {
+        GameEventManager.TriggerSuperBarFinishUser();
+    }
 }

@@ -17,6 +17,8 @@ namespace UnityEngine
         public bool isKinematic;
         public bool useGravity = true;
         public bool freezeRotation;
+        public float maxAngularVelocity = 7;
+        public float friction = 0.6f;
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
 
@@ -87,6 +89,8 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        /// <summary>Bodies this close count as touching, so a body at rest keeps one contact.</summary>
+        const float ContactOffset = 0.01f;
         static Dictionary<(Collider, Collider), ContactPoint> touching = new Dictionary<(Collider, Collider), ContactPoint>();
         internal static void Reset() { gravity = new Vector3(0, -9.81f, 0); touching.Clear(); }
 
@@ -99,6 +103,7 @@ namespace UnityEngine
                 if (rb.useGravity) rb.velocity += gravity * dt;
                 if (rb.drag > 0) rb.velocity = rb.velocity * Mathf.Max(0, 1 - rb.drag * dt);
                 rb.transform.position = rb.transform.position + rb.velocity * dt;
+                if (rb.angularVelocity.magnitude > rb.maxAngularVelocity) rb.angularVelocity = rb.angularVelocity.normalized * rb.maxAngularVelocity;
                 if (!rb.freezeRotation && rb.angularVelocity.sqrMagnitude > 0)
                 {
                     rb.transform.rotation = Quaternion.Euler(rb.angularVelocity * (dt * Mathf.Rad2Deg)) * rb.transform.rotation;
@@ -135,17 +140,17 @@ namespace UnityEngine
                 Vector3 pb = sb.transform.TransformPoint(sb.center);
                 Vector3 d = pa - pb;
                 float dist = d.magnitude, rr = r + sb.WorldRadius;
-                if (dist >= rr) return false;
+                if (dist >= rr + ContactOffset) return false;
                 n = dist > 1e-5f ? d / dist : Vector3.up;
-                pen = rr - dist;
+                pen = Mathf.Max(0, rr - dist);
                 cp.point = pb + n * sb.WorldRadius;
             }
             else
             {
                 n = b.transform.up;
                 float d = Vector3.Dot(pa - b.transform.position, n);
-                if (d >= r) return false;
-                pen = r - d;
+                if (d >= r + ContactOffset) return false;
+                pen = Mathf.Max(0, r - d);
                 cp.point = pa - n * r;
                 if (!da) return pen > 0;
             }
@@ -166,6 +171,14 @@ namespace UnityEngine
                 }
                 else if (da) ra.velocity -= n * closing;
                 else if (db) rb.velocity += n * closing;
+            }
+            if (!(b is SphereCollider) && da)
+            {
+                // Sliding and spinning on a plane slow down by friction.
+                Vector3 tangent = ra.velocity - n * Vector3.Dot(ra.velocity, n);
+                float slow = ra.friction * gravity.magnitude * Time.fixedDeltaTime;
+                ra.velocity -= tangent.magnitude <= slow ? tangent : tangent.normalized * slow;
+                ra.angularVelocity = ra.angularVelocity * Mathf.Max(0, 1 - ra.friction * 5 * Time.fixedDeltaTime);
             }
             return true;
         }

@@ -17,15 +17,16 @@ namespace UnityEngine
         public float depth;
         public static Camera main => Engine.LiveComponents().OfType<Camera>().FirstOrDefault(c => c.enabledValue && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera"));
         float PixelsPerUnit => Screen.height / (2 * orthographicSize);
+        /// <summary>Seen through the camera's own axes, so a camera turned around mirrors x.</summary>
         public Vector3 WorldToScreenPoint(Vector3 w)
         {
-            Vector3 d = w - transform.position;
+            Vector3 d = Quaternion.Inverse(transform.rotation) * (w - transform.position);
             return new Vector3(d.x * PixelsPerUnit + Screen.width / 2f, d.y * PixelsPerUnit + Screen.height / 2f, d.z);
         }
         public Vector3 ScreenToWorldPoint(Vector3 s)
         {
-            Vector3 p = transform.position;
-            return new Vector3(p.x + (s.x - Screen.width / 2f) / PixelsPerUnit, p.y + (s.y - Screen.height / 2f) / PixelsPerUnit, p.z + s.z);
+            var local = new Vector3((s.x - Screen.width / 2f) / PixelsPerUnit, (s.y - Screen.height / 2f) / PixelsPerUnit, s.z);
+            return transform.position + transform.rotation * local;
         }
     }
 

@@ -1,0 +1,91 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class FightTests
+    {
+        /// <summary>A returning player's first match, up to the moment the eggs are released.</summary>
+        static Play Fight()
+        {
+            var play = new Play(tutorialDone: true).Do("wait 6", "click LoginGuest", "wait 2", "click PlayButton", "wait 2",
+                "click ChickenCard", "wait 1", "click EggCard0/Button", "wait 1", "click FightButton", "wait 4");
+            Assert.Equal("GameScene01", play.Scene);
+            return Ready(play);
+        }
+
+        /// <summary>Waits for the round to run with no super power on (the AI fires its full bar first).</summary>
+        static Play Ready(Play play)
+        {
+            while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive
+                || GameManager.Instance.EggControllerOpponent.SuperPowerController.PowerImmunityOn) play.Do("wait 0.1");
+            return play;
+        }
+
+        static void Crack(EggController egg) =>
+            egg.healthReduce(new EggController.HealthReductionMessage(1000, egg.transform.position));
+
+        [Fact]
+        public void ACrackGivesTheRoundToTheOtherEggAndTheNextRoundLoads()
+        {
+            var play = Fight();
+            var match = MatchManager.Instance;
+            int roundsEnded = 0;
+            MatchManager.RoundEnded += () => roundsEnded++;
+            var firstScene = GameManager.Instance;
+            Crack(GameManager.Instance.EggControllerOpponent);
+            MatchManager.Instance.MatchEndCalculation();
+            Assert.False(GameManager.GameInProgress);
+            Assert.True(MatchManager.LastWinnerWasUser);
+            Assert.Equal(1, match.Player1WinCount);
+            Assert.Equal(1, roundsEnded);
+            Assert.Equal("KoTexture", FightTextController.Instance.FightTextSprite.sprite2D.name);
+            play.Do("wait 5");
+            Assert.NotSame(firstScene, GameManager.Instance);
+            Assert.Equal(2, match.RoundCount);
+            Assert.False(MatchManager.isGameEnd);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void ATimeoutIsDecidedByTheShareOfHealth()
+        {
+            var play = Fight();
+            var user = GameManager.Instance.EggControllerUser;
+            var opponent = GameManager.Instance.EggControllerOpponent;
+            opponent.GetComponentInChildren<EggAIDiveKick>().enabled = false;
+            bool? expected = null;
+            MatchManager.RoundEnded += () => expected ??= user.Health / user.MaxHealth > opponent.Health / opponent.MaxHealth;
+            // The player keeps more of its health but less in points than the opponent.
+            user.healthReduce(new EggController.HealthReductionMessage(2, user.transform.position));
+            opponent.healthReduce(new EggController.HealthReductionMessage(12, opponent.transform.position));
+            while (GameManager.GameInProgress) play.Do("wait 1");
+            Assert.Equal(0, GameManager.TimeReaminingForEndOfRound);
+            Assert.NotNull(expected);
+            Assert.Equal(expected, MatchManager.LastWinnerWasUser);
+            Assert.Equal("TimeOutTexture", FightTextController.Instance.FightTextSprite.sprite2D.name);
+        }
+
+        [Fact]
+        public void TwoRoundWinsEndTheMatchOnceWithTheUserAsWinner()
+        {
+            var play = Fight();
+            int ended = 0;
+            MatchManager.GameEnded += () => ended++;
+            var guy = UserManager.Instance.ChoosenEggGuy;
+            Crack(GameManager.Instance.EggControllerOpponent);
+            Ready(play.Do("wait 5"));
+            Crack(GameManager.Instance.EggControllerOpponent);
+            MatchManager.Instance.MatchEndCalculation();
+            play.Do("wait 4");
+            Assert.True(MatchManager.isGameEnd);
+            Assert.Equal(1, ended);
+            Assert.True(MatchManager.Instance.DidUserWin());
+            Assert.Equal(guy.HeatPerEnergy, guy.CurrentHeat, 3);
+            Assert.True(GameObject.Find("EndGamePanel") != null);
+            play.Do("wait 3");
+            Assert.Equal(1, ended);
+            Assert.Equal(1f, MatchManager.GetWinRatio());
+        }
+    }
+}
