@@ -1,0 +1,92 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class AfterMatchTests
+    {
+        static Play Fight(int level = 2)
+        {
+            var play = new Play(tutorialDone: true).Do("wait 1");
+            ObjManager.CurrentLevel = level;
+            play.Do("wait 5", "click LoginGuest", "wait 2", "click PlayButton", "wait 2",
+                "click ChickenCard", "wait 1", "click EggCard0/Button", "wait 1", "click FightButton", "wait 4");
+            while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive
+                || GameManager.Instance.EggControllerOpponent.SuperPowerController.PowerImmunityOn) play.Do("wait 0.1");
+            return play;
+        }
+
+        /// <summary>Wins the match by two cracks and waits for the tally to end.</summary>
+        static Play WinMatch(Play play)
+        {
+            for (int round = 0; round < 2; round++)
+            {
+                while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive
+                    || GameManager.Instance.EggControllerOpponent.SuperPowerController.PowerImmunityOn) play.Do("wait 0.1");
+                var egg = GameManager.Instance.EggControllerOpponent;
+                egg.healthReduce(new EggController.HealthReductionMessage(1000, egg.transform.position));
+                play.Do("wait 5");
+            }
+            return play.Do("wait 12");
+        }
+
+        static int Shown(UILabel label) => int.Parse(label.text);
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TheTallyCreditsExactlyTheGoldItsLinesShow(bool doubler)
+        {
+            var play = Fight();
+            CryptoPlayerPrefsX.SetBool("HasCoinDubler", doubler);
+            int gold = UserManager.GoldCount;
+            WinMatch(play);
+            var end = Object.FindObjectOfType<EndGameGuiHandler>();
+            int lines = Shown(end.WinPriceLabel) + Shown(end.FirstHitPriceLabel) + Shown(end.ComboPriceLabel)
+                + Shown(end.PerfectPriceLabel) + Shown(end.CollectedPriceLabel);
+            Assert.Equal(doubler ? 600 : 300, Shown(end.WinPriceLabel));
+            Assert.Equal(lines, Shown(end.TotalPriceLabel));
+            Assert.Equal(gold + lines, UserManager.GoldCount);
+            Assert.True(end.MainMenuButton.gameObject.activeSelf);
+            play.Do("wait 3");
+            Assert.Equal(gold + lines, UserManager.GoldCount);
+        }
+
+        [Fact]
+        public void NextFightWithAHotFighterAndTooLittleEnergyTakesNothingAndOpensTheShop()
+        {
+            var play = Fight();
+            UserManager.Instance.ChoosenEggGuy.CurrentHeat = 1;
+            WinMatch(play);
+            UserManager.EnergyCount = 0;
+            play.Do("click NextFightButton", "wait 1");
+            Assert.Equal(0, UserManager.EnergyCount);
+            Assert.Equal(1, UserManager.Instance.ChoosenEggGuy.CurrentHeat);
+            Assert.True(StoreHandler.Instance.ShopPanel.activeSelf);
+            Assert.Null(Object.FindObjectOfType<VersusMainHandler>());
+            UserManager.EnergyCount = 5;
+            play.Do("click CloseButton", "click NextFightButton", "wait 1");
+            Assert.Equal(5 - UserManager.Instance.ChoosenEggGuy.Race.EnergyNeededToClean, UserManager.EnergyCount);
+            Assert.NotNull(Object.FindObjectOfType<VersusMainHandler>());
+            play.Do("wait 5");
+            Assert.Equal("GameScene01", play.Scene);
+            Assert.Equal(1, MatchManager.Instance.RoundCount);
+        }
+
+        [Fact]
+        public void PauseThenNoResumesTheMatchAndYesGoesToTheMenu()
+        {
+            var play = Fight().Do("click MenuButton");
+            Assert.Equal(0.002f, Time.timeScale);
+            Assert.True(YesNoHandle.Instance.Dialog.activeSelf);
+            play.Do("click NoButton");
+            Assert.Equal(1.2f, Time.timeScale);
+            Assert.True(GameManager.GameInProgress);
+            play.Do("pause");
+            Assert.Equal(0.002f, Time.timeScale);
+            play.Do("resume", "click YesButton", "wait 1");
+            Assert.Equal("MainMenu01", play.Scene);
+            Assert.Equal(MainMenuHandler.MenuStages.RaceSelect, MainMenuHandler.Instance.CurrentStage);
+        }
+    }
+}
