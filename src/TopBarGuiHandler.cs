@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The top bar: the player's gold, energy and level, the objectives tab with the three current
-/// objectives, and the targets that flying coins and energy head for.
+/// objectives and a skip button for each, the level-up card shown when an objective completes,
+/// and the targets that flying coins and energy head for.
 /// </summary>
 public class TopBarGuiHandler : MonoBehaviour
 {
@@ -17,6 +18,8 @@ public class TopBarGuiHandler : MonoBehaviour
     public UILabel LevelLabel;
     public GameObject ObjectivesTab;
     public UILabel[] ObjectiveLabels;
+    public UIButton[] SkipButtons;
+    public MissionCardFiller MissionCard;
 
     /// <summary>
     /// Local y of the objectives tab when open and when closed.
@@ -30,6 +33,38 @@ public class TopBarGuiHandler : MonoBehaviour
     {
         GoldFlyEndPos = GoldFlyEndPosL;
         EnergyFlyEndPos = EnergyFlyEndPosL;
+    }
+
+    void Start()
+    {
+        ObjManager.LevelComplete += ShowLevelUp;
+        foreach (var button in SkipButtons)
+        {
+            UIEventListener.Get(button.gameObject).onClick += SkipClicked;
+        }
+    }
+
+    void OnDestroy()
+    {
+        ObjManager.LevelComplete -= ShowLevelUp;
+    }
+
+    void ShowLevelUp(ObjectiveHolder completed)
+    {
+        MissionCard.gameObject.SetActive(true);
+        MissionCard.PlayLevelUpSequence(completed, this);
+    }
+
+    /// <summary>
+    /// Buys the objective skip for the objective beside the button.
+    /// </summary>
+    void SkipClicked(GameObject go)
+    {
+        int index = System.Array.FindIndex(SkipButtons, x => x.gameObject == go);
+        var store = Singleton<StoreManager>.Instance;
+        var skip = store.ObjectiveSkipItem;
+        skip.Holder = Singleton<ObjManager>.Instance.CurrentObjectiveList[index];
+        store.BuyItem(skip);
     }
 
     void Update()

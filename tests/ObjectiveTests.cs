@@ -1,0 +1,112 @@
+using System;
+using UnityEngine;
+using Xunit;
+using Types = ObjManager.ObjTypes;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    public class ObjectiveTests
+    {
+        static Play Menu() => new Play(tutorialDone: true).Do("wait 6", "click LoginGuest", "wait 2");
+
+        static ObjectiveHolder Objective(Types type, int value1, ObjectiveHolder.ObjectiveGroupType group = ObjectiveHolder.ObjectiveGroupType.Main,
+            RaceTypes race = RaceTypes.Chicken) =>
+            new ObjectiveHolder { Type = type, value1 = value1, ObjectiveType = group, eggRaceValue = race, ValueConst = value1, ValueDivider = 100 };
+
+        static Play Fight(Play play)
+        {
+            play.Do("click PlayButton", "wait 2", "click ChickenCard", "wait 1", "click EggCard0/Button", "wait 1", "click FightButton", "wait 4");
+            while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive
+                || GameManager.Instance.EggControllerOpponent.SuperPowerController.PowerImmunityOn) play.Do("wait 0.1");
+            return play;
+        }
+
+        static void CrackOpponent()
+        {
+            var egg = GameManager.Instance.EggControllerOpponent;
+            egg.healthReduce(new EggController.HealthReductionMessage(1000, egg.transform.position));
+        }
+
+        [Fact]
+        public void ACompletedObjectivePaysLevelsUpOnceAndIsReplaced()
+        {
+            var play = Menu();
+            var objectives = ObjManager.Instance.CurrentObjectiveList;
+            var done = Objective(Types.MakeXHeadBlocksInTotal, 3);
+            objectives[1] = done;
+            CryptoPlayerPrefs.SetInt("MakeXHeadBlocksInTotal", 3);
+            int gold = UserManager.GoldCount, level = ObjManager.CurrentLevel;
+            Assert.True(ObjManager.Instance.CheckAndRewardObjectiveCompletion());
+            Assert.Equal(gold + done.Reward, UserManager.GoldCount);
+            Assert.Equal(level + 1, ObjManager.CurrentLevel);
+            Assert.NotEqual(Types.MakeXHeadBlocksInTotal, objectives[1].Type);
+            Assert.False(ObjManager.Instance.CheckAndRewardObjectiveCompletion());
+            Assert.Equal(level + 1, ObjManager.CurrentLevel);
+            play.Do("wait 1");
+            var card = Object.FindObjectOfType<MissionCardFiller>();
+            Assert.True(card.gameObject.activeSelf);
+            Assert.Equal("Make 3 head blocks", card.MainLabel.text);
+        }
+
+        [Fact]
+        public void PerRoundConditionsAreCountedFromTheRoundsResult()
+        {
+            var play = Fight(Menu());
+            var objectives = ObjManager.Instance.CurrentObjectiveList;
+            objectives[1] = Objective(Types.WinUnderXSeconds, 60);
+            objectives[2] = Objective(Types.WinWithLessHeathThanX, 10);
+            CrackOpponent();
+            Assert.Equal(1, CryptoPlayerPrefs.GetInt("WinUnderXSeconds"));
+            Assert.Equal(0, CryptoPlayerPrefs.GetInt("WinWithLessHeathThanX"));
+        }
+
+        [Fact]
+        public void TheDailyCountsOnlyWithItsRaceAndComesBackAfterItsTime()
+        {
+            var play = Fight(Menu());
+            var objectives = ObjManager.Instance.CurrentObjectiveList;
+            objectives[0] = Objective(Types.WinFight, 5, ObjectiveHolder.ObjectiveGroupType.Daily, RaceTypes.Duck);
+            CryptoPlayerPrefs.SetInt("WinFight", 0);
+            for (int round = 0; round < 2; round++)
+            {
+                while (!GameManager.GameInProgress || GameManager.Instance.EggControllerOpponent.SuperPowerController.PowerImmunityOn) play.Do("wait 0.1");
+                CrackOpponent();
+                play.Do("wait 5");
+            }
+            Assert.Equal(0, CryptoPlayerPrefs.GetInt("WinFight"));
+
+            objectives[0] = Objective(Types.WinFight, 1, ObjectiveHolder.ObjectiveGroupType.Daily, RaceTypes.Chicken);
+            Assert.Equal(0, CryptoPlayerPrefs.GetInt("WinFight"));
+            CryptoPlayerPrefs.SetInt("WinFight", 1);
+            int energy = UserManager.EnergyCount, level = ObjManager.CurrentLevel;
+            Assert.True(ObjManager.Instance.CheckAndRewardObjectiveCompletion());
+            Assert.Equal(level + 3, ObjManager.CurrentLevel);
+            Assert.True(UserManager.EnergyCount > energy);
+            Assert.Equal(Types.DailyComplete, objectives[0].Type);
+
+            CryptoPlayerPrefs.SetLong("DailyGivenTime", DateTime.Now.AddDays(-2).Ticks);
+            play.Do("pause", "resume");
+            Assert.NotEqual(Types.DailyComplete, objectives[0].Type);
+            Assert.Equal(ObjectiveHolder.ObjectiveGroupType.Daily, objectives[0].ObjectiveType);
+        }
+
+        [Fact]
+        public void ReachingARacesLevelOffersItsUnlock()
+        {
+            var play = Menu();
+            ObjManager.CurrentLevel = 2;
+            UserManager.GoldCount = 5000;
+            ObjManager.Instance.CurrentObjectiveList[1] = Objective(Types.MakeXAssKickInTotal, 1);
+            CryptoPlayerPrefs.SetInt("MakeXAssKickInTotal", 1);
+            ObjManager.Instance.CheckAndRewardObjectiveCompletion();
+            play.Do("wait 6");
+            var unlock = Object.FindObjectOfType<EggUnlockGUIHelper>();
+            Assert.True(unlock.EggUnlockParent.activeSelf);
+            Assert.StartsWith("You've unlocked a Chicken egg", unlock.Text.text);
+            play.Do("click BuyNowButtonTween", "wait 2");
+            Assert.True(Play.One<EggTypeManager>().EggRace[0].GuyList[1].isBought);
+            Assert.False(unlock.EggUnlockParent.activeSelf);
+        }
+    }
+}
