@@ -208,6 +208,9 @@ public class StoreManager : Singleton<StoreManager> {
             case StoreItemObject.StoreItemType.SnakeUnlock:
                 Singleton<EggTypeManager>.Instance.EggRace.First(x => x.RaceType == RaceTypes.Snake).isBought = false;
                 break;
+            case StoreItemObject.StoreItemType.EagleUnlock:
+                Singleton<EggTypeManager>.Instance.EggRace.First(x => x.RaceType == RaceTypes.Eagle).isBought = false;
+                break;
             case StoreItemObject.StoreItemType.CoinDubler:
                 HasCoinDubler = false;
                 break;
