@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The versus screen, shown by the menu's fight button or, in the fight scene, by the next fight.
-/// It stops the music, runs the opponent search through the names of the opponent list, takes the
-/// opponent, shows both fighters, then loads the fight scene.
+/// It stops the music, asks the game server for opponents, runs the search through the names of the
+/// opponent list, takes the opponent, shows both fighters, then loads the fight scene.
 /// </summary>
 public class VersusMainHandler : MonoBehaviour
 {
@@ -23,6 +23,7 @@ public class VersusMainHandler : MonoBehaviour
     void OnEnable()
     {
         Singleton<MusicManager>.Instance.StopMusicForVersus();
+        Singleton<OpponentManager>.Instance.StartOpponentPull();
         StartCoroutine(Search());
     }
 

@@ -59,12 +59,16 @@ namespace Facebook.Unity
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
-        public static void Reset() { Account = new FacebookAccount(); PostedScores.Clear(); AppEvents.Clear(); IsInitialized = false; AccessToken.CurrentAccessToken = null; }
+        /// <summary>A new process's SDK: not initialised, nobody logged in; the graph serves profile pictures.</summary>
+        public static void Reset()
+        {
+            Account = new FacebookAccount(); PostedScores.Clear(); AppEvents.Clear(); IsInitialized = false; AccessToken.CurrentAccessToken = null;
+            WWW.Handlers["graph.facebook.com"] = url => url.AbsolutePath.EndsWith("/picture") ? (Png.Blank(120, 120), null) : (null, "404 Not Found");
+        }
 
         public static void Init(InitDelegate onInit, HideUnityDelegate onHide = null, string authResponse = null)
         {
             IsInitialized = true;
-            WWW.Handlers["graph.facebook.com"] = url => (Png.Blank(120, 120), null);
             onInit?.Invoke();
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for the JSONObject plug-in: parses with System.Text.Json; GetField assigns only when the key exists.
+// Stand-in for the JSONObject plug-in: parses with System.Text.Json; GetField assigns only when the key exists,
+// giving a string's text as written between its quotes (\u escapes left for the caller).
 using System.Text.Json;
 
 public class JSONObject
@@ -21,7 +22,8 @@ public class JSONObject
     {
         if (!HasField(name)) return false;
         var v = root.GetProperty(name);
-        field = v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
+        string raw = v.GetRawText();
+        field = v.ValueKind == JsonValueKind.String ? raw.Substring(1, raw.Length - 2) : raw;
         return true;
     }
 }
