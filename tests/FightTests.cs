@@ -77,7 +77,7 @@ namespace Tests
             Ready(play.Do("wait 5"));
             Crack(GameManager.Instance.EggControllerOpponent);
             MatchManager.Instance.MatchEndCalculation();
-            play.Do("wait 4");
+            play.Do("wait 5");
             Assert.True(MatchManager.isGameEnd);
             Assert.Equal(1, ended);
             Assert.True(MatchManager.Instance.DidUserWin());

@@ -29,6 +29,7 @@ namespace GameSparks.Core
     {
         public static readonly List<ServerPlayer> Players = new List<ServerPlayer>();
         public static int Requests { get; internal set; }
+        public static void Reset() { Players.Clear(); Requests = 0; }
 
         /// <summary>Serves the opponents list at the given web host: ?count=N answers N players as [{userId, userName}].</summary>
         public static void ServeOpponents(string host)
