@@ -1,0 +1,71 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class PowerTests
+    {
+        static Play FightAs(RaceTypes race)
+        {
+            var play = new Play(tutorialDone: true).Do("wait 1");
+            ObjManager.CurrentLevel = 20;
+            Play.One<EggTypeManager>().EggRace[(int)race].isBought = true;
+            play.Do("wait 5", "click LoginGuest", "wait 2", "click PlayButton", "wait 2", $"click {race}Card", "wait 1",
+                "click EggCard0/Button", "wait 1", "click FightButton", "wait 4");
+            Assert.Equal(race, GameManager.Instance.EggControllerUser.SelectedEgg.Race.RaceType);
+            GameManager.Instance.EggControllerOpponent.GetComponentInChildren<EggAIDiveKick>().enabled = false;
+            while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive) play.Do("wait 0.1");
+            return play;
+        }
+
+        [Fact]
+        public void AFullBarStartsThePlayersPowerWhichEndsAndFreesTheEgg()
+        {
+            var play = FightAs(RaceTypes.Chicken);
+            var user = GameManager.Instance.EggControllerUser;
+            user.SuperComboFillPercent = 0.5f;
+            play.Do("click PowerButton");
+            Assert.False(EggSuperPowerController.PowerActive);
+            GameEventManager.TriggerSuperBarFillUser(1);
+            play.Do("click PowerButton", "wait 0.5");
+            Assert.True(EggSuperPowerController.PowerActive);
+            Assert.True(EggSuperPowerController.LastPowerWasUser);
+            Assert.True(user.SuperComboFillPercent < 0.1f);
+            Assert.True(CryptoPlayerPrefs.GetInt("UseSuperPower") > 0);
+            while (EggSuperPowerController.PowerActive) play.Do("wait 0.5");
+            Assert.False(user.SuperPowerController.Frozen);
+            Assert.False(user.GetComponent<Rigidbody>().isKinematic);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void TheChameleonsHitDizziesTheOpponentAndEndsThePowerEarly()
+        {
+            var play = FightAs(RaceTypes.Chameleon);
+            GameEventManager.TriggerSuperBarFillUser(1);
+            play.Do("click PowerButton", "wait 0.5");
+            var user = GameManager.Instance.EggControllerUser;
+            var opponent = GameManager.Instance.EggControllerOpponent;
+            float health = user.Health;
+            user.healthReduce(new EggController.HealthReductionMessage(10, user.transform.position));
+            Assert.Equal(health, user.Health);
+            opponent.healthReduce(new EggController.HealthReductionMessage(5, opponent.transform.position));
+            Assert.True(opponent.SuperPowerController.FrozenFromDizzy);
+            Assert.False(EggSuperPowerController.PowerActive);
+        }
+
+        [Fact]
+        public void ThePenguinsHitTheOpponentAndNotTheirOwner()
+        {
+            var play = FightAs(RaceTypes.Penguin);
+            var user = GameManager.Instance.EggControllerUser;
+            var opponent = GameManager.Instance.EggControllerOpponent;
+            float userHealth = user.Health, opponentHealth = opponent.Health;
+            GameEventManager.TriggerSuperBarFillUser(1);
+            play.Do("click PowerButton", "wait 6");
+            Assert.Equal(userHealth, user.Health);
+            Assert.True(opponent.Health < opponentHealth);
+            Assert.Empty(Object.FindObjectsOfType<PenguenKamikazeHandler>());
+        }
+    }
+}
