@@ -99,6 +99,8 @@ namespace Host
             if (gm == null || gm.EggObjectUser == null || Camera.main == null) return "";
             var text = Singleton<FightTextController>.Instance?.FightTextSprite;
             string banner = text != null && text.enabled && text.sprite2D != null ? "  banner: " + text.sprite2D.name + "\n" : "";
+            if (EggSuperPowerController.PowerActive)
+                banner += "  super power: " + EggSuperPowerController.LastPowerType + " of the " + (EggSuperPowerController.LastPowerWasUser ? "player" : "opponent") + "\n";
             string Egg(string who, EggController e)
             {
                 if (e == null) return "";
