@@ -167,6 +167,7 @@ namespace UnityEngine
         public void ShowLeaderboardUI() => ShowBoard(null);
         public void ShowBoard(string board)
         {
+            if (board != null && !Boards.ContainsKey(board)) Engine.Log("[Leaderboard] " + board + ": no scores yet");
             foreach (var b in Boards.Where(b => board == null || b.Key == board))
             {
                 Engine.Log("[Leaderboard] " + b.Key);
