@@ -52,7 +52,6 @@ public class UIPanel : MonoBehaviour
 public class UIGrid : MonoBehaviour
 {
     public float cellWidth = 200, cellHeight = 200;
-    public void Reposition() { }
 }
 
 public class UIScrollView : MonoBehaviour { }
@@ -72,12 +71,9 @@ public class RenderQueueModifier : MonoBehaviour
 public class UIEventListener : MonoBehaviour
 {
     public delegate void VoidDelegate(GameObject go);
-    public delegate void BoolDelegate(GameObject go, bool state);
     public VoidDelegate onClick;
-    public BoolDelegate onPress;
 
     void OnClick() { onClick?.Invoke(gameObject); }
-    void OnPress(bool isDown) { onPress?.Invoke(gameObject, isDown); }
 
     public static UIEventListener Get(GameObject go) => go.GetComponent<UIEventListener>() ?? go.AddComponent<UIEventListener>();
 }
@@ -92,7 +88,6 @@ public static class NGUITools
     public static AudioSource PlaySound(AudioClip clip) => PlaySound(clip, 1, 1);
     public static AudioSource PlaySound(AudioClip clip, float volume) => PlaySound(clip, volume, 1);
     public static AudioSource PlaySound(AudioClip clip, float volume, float pitch) => null;
-    public static void SetActive(GameObject go, bool state) => go.SetActive(state);
 }
 
 /// <summary>Springs its own transform's local position toward target, then disables itself.</summary>
@@ -122,7 +117,6 @@ public abstract class UITweener : MonoBehaviour
     public Style style = Style.Once;
     public float delay;
     public float duration = 1;
-    public List<EventDelegate> onFinished = new List<EventDelegate>();
     float factor;
     float startAt = -1;
     bool forward = true;
@@ -152,7 +146,7 @@ public abstract class UITweener : MonoBehaviour
         Sample(factor);
         if (forward ? factor >= 1 : factor <= 0)
         {
-            if (style == Style.Once) { enabled = false; startAt = -1; foreach (var d in onFinished.ToList()) d.Execute(); }
+            if (style == Style.Once) { enabled = false; startAt = -1; }
             else if (style == Style.Loop) factor = forward ? 0 : 1;
             else forward = !forward;
         }
@@ -174,13 +168,6 @@ public abstract class UITweener : MonoBehaviour
     }
 }
 
-public class EventDelegate
-{
-    readonly Action action;
-    public EventDelegate(Action a) { action = a; }
-    public void Execute() => action?.Invoke();
-}
-
 public class TweenPosition : UITweener
 {
     public Vector3 from, to;
@@ -195,11 +182,6 @@ public class TweenScale : UITweener
 {
     public Vector3 from = Vector3.one, to = Vector3.one;
     protected override void OnUpdate(float t) => transform.localScale = Vector3.LerpUnclamped(from, to, t);
-}
-public class TweenRotation : UITweener
-{
-    public Vector3 from, to;
-    protected override void OnUpdate(float t) => transform.localRotation = Quaternion.Euler(Vector3.LerpUnclamped(from, to, t));
 }
 public class TweenAlpha : UITweener
 {

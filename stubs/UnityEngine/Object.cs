@@ -27,7 +27,6 @@ namespace UnityEngine
 
         public static void Destroy(Object o) => Engine.Destroy(o);
         public static void Destroy(Object o, float t) => Engine.Destroy(o);
-        public static void DestroyImmediate(Object o) => Engine.DestroyNow(o);
         public static void DontDestroyOnLoad(Object o) => Engine.Keep(o);
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
         public static Object Instantiate(Object original) => Engine.Clone(original, null);
@@ -98,8 +97,6 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => !g.destroyed && g.scene != null && g.name == name && g.activeInHierarchy);
-        public static GameObject FindWithTag(string tag) => Engine.objects.FirstOrDefault(g => !g.destroyed && g.scene != null && g.tag == tag && g.activeInHierarchy);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
     }
 
     public class Component : Object
@@ -219,7 +216,6 @@ namespace UnityEngine
                 if (go != null && go.activeInHierarchy && !destroyed) Engine.EnabledChanged(this, value);
             }
         }
-        public bool isActiveAndEnabled => enabledValue && go != null && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -248,6 +244,4 @@ namespace UnityEngine
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 }

@@ -68,7 +68,6 @@ namespace UnityEngine
     }
     /// <summary>Plain: a plane through the object's position facing its up direction.</summary>
     public class BoxCollider : Collider { public Vector3 size = Vector3.one; public Vector3 center; }
-    public class MeshCollider : BoxCollider { }
 
     public struct ContactPoint { public Vector3 point; public Vector3 normal; }
     public class Collision

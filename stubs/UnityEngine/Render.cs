@@ -30,10 +30,7 @@ namespace UnityEngine
         }
     }
 
-    public enum LightType { Spot, Directional, Point }
-    public class Light : Behaviour { public float intensity = 1; public Color color = Color.white; public LightType type = LightType.Directional; }
-
-    public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
+    public class Light : Behaviour { public float intensity = 1; public Color color = Color.white; }
 
     public class Material : Object
     {
@@ -41,15 +38,13 @@ namespace UnityEngine
         public Texture mainTexture;
         public Vector2 mainTextureOffset;
         public Vector2 mainTextureScale = Vector2.one;
-        public Shader shader;
         public int renderQueue = 2000;
         public Material() { }
         public Material(Material source)
         {
-            name = source.name; mainTexture = source.mainTexture; mainTextureOffset = source.mainTextureOffset; shader = source.shader;
+            name = source.name; mainTexture = source.mainTexture; mainTextureOffset = source.mainTextureOffset;
             foreach (var kv in source.vectors) vectors[kv.Key] = kv.Value;
         }
-        public Material(Shader shader) { this.shader = shader; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string n, Color c) => vectors[n] = c;
         public Color GetColor(string n) => vectors.TryGetValue(n, out var v) ? (Color)v : Color.white;
@@ -77,11 +72,7 @@ namespace UnityEngine
         public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
-    public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
     public class TrailRenderer : Renderer { public float time = 1; public float startWidth = 1; public float endWidth; }
-    public class LineRenderer : Renderer { }
-    public class MeshFilter : Component { }
 
     public class Texture : Object
     {
@@ -177,6 +168,4 @@ namespace UnityEngine
     }
     /// <summary>The legacy particle emitter: holds its settings.</summary>
     public class ParticleEmitter : Component { public bool emit; public float minEnergy, maxEnergy; }
-    public class Animation : Behaviour { public bool Play() => true; public bool Play(string n) => true; }
-    public class Animator : Behaviour { public void SetTrigger(string n) { } public void SetBool(string n, bool v) { } public void Play(string n) { } }
 }
