@@ -5,26 +5,15 @@ namespace Tests
 {
     public class AfterMatchTests
     {
-        static Play Fight(int level = 2)
-        {
-            var play = new Play(tutorialDone: true).Do("wait 1");
-            ObjManager.CurrentLevel = level;
-            play.Do("wait 5", "click LoginGuest", "wait 2", "click PlayButton", "wait 2",
-                "click ChickenCard", "wait 1", "click EggCard0/Button", "wait 1", "click FightButton", "wait 4");
-            while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive
-                || GameManager.Instance.EggControllerOpponent.SuperPowerController.PowerImmunityOn) play.Do("wait 0.1");
-            return play;
-        }
+        static Play Fight() => Play.Menu(() => ObjManager.CurrentLevel = 2).Fight();
 
         /// <summary>Wins the match by two cracks and waits for the tally to end.</summary>
         static Play WinMatch(Play play)
         {
             for (int round = 0; round < 2; round++)
             {
-                while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive
-                    || GameManager.Instance.EggControllerOpponent.SuperPowerController.PowerImmunityOn) play.Do("wait 0.1");
-                var egg = GameManager.Instance.EggControllerOpponent;
-                egg.healthReduce(new EggController.HealthReductionMessage(1000, egg.transform.position));
+                play.Ready();
+                Play.Crack(GameManager.Instance.EggControllerOpponent);
                 play.Do("wait 5");
             }
             return play.Do("wait 12");

@@ -5,13 +5,7 @@ namespace Tests
 {
     public class EndlessTests
     {
-        static Play Menu(int energy)
-        {
-            var play = new Play(tutorialDone: true).Do("wait 1");
-            ObjManager.CurrentLevel = 20;
-            UserManager.EnergyCount = energy;
-            return play.Do("wait 5", "click LoginGuest", "wait 2");
-        }
+        static Play Menu(int energy) => Play.Menu(() => { ObjManager.CurrentLevel = 20; UserManager.EnergyCount = energy; });
 
         static Play EndlessFight()
         {
@@ -23,7 +17,7 @@ namespace Tests
         static void Crack(EggController egg)
         {
             egg.SuperPowerController.PowerImmunityOn = false;
-            egg.healthReduce(new EggController.HealthReductionMessage(1000, egg.transform.position));
+            Play.Crack(egg);
         }
 
         [Fact]

@@ -5,25 +5,12 @@ namespace Tests
 {
     public class FightTests
     {
-        /// <summary>A returning player's first match, up to the moment the eggs are released.</summary>
         static Play Fight()
         {
-            var play = new Play(tutorialDone: true).Do("wait 6", "click LoginGuest", "wait 2", "click PlayButton", "wait 2",
-                "click ChickenCard", "wait 1", "click EggCard0/Button", "wait 1", "click FightButton", "wait 4");
+            var play = Play.Menu().Fight();
             Assert.Equal("GameScene01", play.Scene);
-            return Ready(play);
-        }
-
-        /// <summary>Waits for the round to run with no super power on (the AI fires its full bar first).</summary>
-        static Play Ready(Play play)
-        {
-            while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive
-                || GameManager.Instance.EggControllerOpponent.SuperPowerController.PowerImmunityOn) play.Do("wait 0.1");
             return play;
         }
-
-        static void Crack(EggController egg) =>
-            egg.healthReduce(new EggController.HealthReductionMessage(1000, egg.transform.position));
 
         [Fact]
         public void ACrackGivesTheRoundToTheOtherEggAndTheNextRoundLoads()
@@ -33,7 +20,7 @@ namespace Tests
             int roundsEnded = 0;
             MatchManager.RoundEnded += () => roundsEnded++;
             var firstScene = GameManager.Instance;
-            Crack(GameManager.Instance.EggControllerOpponent);
+            Play.Crack(GameManager.Instance.EggControllerOpponent);
             MatchManager.Instance.MatchEndCalculation();
             Assert.False(GameManager.GameInProgress);
             Assert.True(MatchManager.LastWinnerWasUser);
@@ -73,9 +60,9 @@ namespace Tests
             int ended = 0;
             MatchManager.GameEnded += () => ended++;
             var guy = UserManager.Instance.ChoosenEggGuy;
-            Crack(GameManager.Instance.EggControllerOpponent);
-            Ready(play.Do("wait 5"));
-            Crack(GameManager.Instance.EggControllerOpponent);
+            Play.Crack(GameManager.Instance.EggControllerOpponent);
+            play.Do("wait 5").Ready();
+            Play.Crack(GameManager.Instance.EggControllerOpponent);
             MatchManager.Instance.MatchEndCalculation();
             play.Do("wait 5");
             Assert.True(MatchManager.isGameEnd);

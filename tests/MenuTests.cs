@@ -6,7 +6,7 @@ namespace Tests
 {
     public class MenuTests
     {
-        static Play Menu() => new Play(tutorialDone: true).Do("wait 6", "click LoginGuest", "wait 2");
+        static Play Menu() => Play.Menu();
 
         [Fact]
         public void BackAndEscapeStepBackThroughTheStages()

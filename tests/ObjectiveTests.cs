@@ -8,25 +8,13 @@ namespace Tests
 {
     public class ObjectiveTests
     {
-        static Play Menu() => new Play(tutorialDone: true).Do("wait 6", "click LoginGuest", "wait 2");
+        static Play Menu() => Play.Menu();
 
         static ObjectiveHolder Objective(Types type, int value1, ObjectiveHolder.ObjectiveGroupType group = ObjectiveHolder.ObjectiveGroupType.Main,
             RaceTypes race = RaceTypes.Chicken) =>
             new ObjectiveHolder { Type = type, value1 = value1, ObjectiveType = group, eggRaceValue = race, ValueConst = value1, ValueDivider = 100 };
 
-        static Play Fight(Play play)
-        {
-            play.Do("click PlayButton", "wait 2", "click ChickenCard", "wait 1", "click EggCard0/Button", "wait 1", "click FightButton", "wait 4");
-            while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive
-                || GameManager.Instance.EggControllerOpponent.SuperPowerController.PowerImmunityOn) play.Do("wait 0.1");
-            return play;
-        }
-
-        static void CrackOpponent()
-        {
-            var egg = GameManager.Instance.EggControllerOpponent;
-            egg.healthReduce(new EggController.HealthReductionMessage(1000, egg.transform.position));
-        }
+        static void CrackOpponent() => Play.Crack(GameManager.Instance.EggControllerOpponent);
 
         [Fact]
         public void ACompletedObjectivePaysLevelsUpOnceAndIsReplaced()
@@ -52,7 +40,7 @@ namespace Tests
         [Fact]
         public void PerRoundConditionsAreCountedFromTheRoundsResult()
         {
-            var play = Fight(Menu());
+            var play = Menu().Fight();
             var objectives = ObjManager.Instance.CurrentObjectiveList;
             objectives[1] = Objective(Types.WinUnderXSeconds, 60);
             objectives[2] = Objective(Types.WinWithLessHeathThanX, 10);
@@ -64,7 +52,7 @@ namespace Tests
         [Fact]
         public void TheDailyCountsOnlyWithItsRaceAndComesBackAfterItsTime()
         {
-            var play = Fight(Menu());
+            var play = Menu().Fight();
             var objectives = ObjManager.Instance.CurrentObjectiveList;
             objectives[0] = Objective(Types.WinFight, 5, ObjectiveHolder.ObjectiveGroupType.Daily, RaceTypes.Duck);
             CryptoPlayerPrefs.SetInt("WinFight", 0);

@@ -36,6 +36,29 @@ namespace Tests
             return this;
         }
 
+        /// <summary>A returning player in the menu, past the login choice; setup runs once the managers have started.</summary>
+        public static Play Menu(Action setup = null)
+        {
+            var play = new Play(tutorialDone: true).Do("wait 1");
+            setup?.Invoke();
+            return play.Do("wait 5", "click LoginGuest", "wait 2");
+        }
+
+        /// <summary>From the menu's play button to a running round with a race's first fighter.</summary>
+        public Play Fight(string race = "Chicken") =>
+            Do("click PlayButton", "wait 2", $"click {race}Card", "wait 1", "click EggCard0/Button", "wait 1", "click FightButton", "wait 4").Ready();
+
+        /// <summary>Waits for the round to run with no super power on (the AI fires its full bar first).</summary>
+        public Play Ready()
+        {
+            while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive
+                || GameManager.Instance.EggControllerOpponent.SuperPowerController.PowerImmunityOn) Do("wait 0.1");
+            return this;
+        }
+
+        public static void Crack(EggController egg) =>
+            egg.healthReduce(new EggController.HealthReductionMessage(1000, egg.transform.position));
+
         public string Scene => Application.loadedLevelName;
         public static T One<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Single();
     }

@@ -7,11 +7,8 @@ namespace Tests
     {
         static Play FightAs(RaceTypes race)
         {
-            var play = new Play(tutorialDone: true).Do("wait 1");
-            ObjManager.CurrentLevel = 20;
-            Play.One<EggTypeManager>().EggRace[(int)race].isBought = true;
-            play.Do("wait 5", "click LoginGuest", "wait 2", "click PlayButton", "wait 2", $"click {race}Card", "wait 1",
-                "click EggCard0/Button", "wait 1", "click FightButton", "wait 4");
+            var play = Play.Menu(() => { ObjManager.CurrentLevel = 20; Play.One<EggTypeManager>().EggRace[(int)race].isBought = true; });
+            play.Do("click PlayButton", "wait 2", $"click {race}Card", "wait 1", "click EggCard0/Button", "wait 1", "click FightButton", "wait 4");
             Assert.Equal(race, GameManager.Instance.EggControllerUser.SelectedEgg.Race.RaceType);
             GameManager.Instance.EggControllerOpponent.GetComponentInChildren<EggAIDiveKick>().enabled = false;
             while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive) play.Do("wait 0.1");

@@ -8,10 +8,7 @@ namespace Tests
     {
         static Play RaceStrip(int gold, int level = 1)
         {
-            var play = new Play(tutorialDone: true).Do("wait 6", "click LoginGuest", "wait 2");
-            UserManager.GoldCount = gold;
-            ObjManager.CurrentLevel = level;
-            return play.Do("click PlayButton", "wait 2");
+            return Play.Menu(() => { UserManager.GoldCount = gold; ObjManager.CurrentLevel = level; }).Do("click PlayButton", "wait 2");
         }
 
         [Fact]

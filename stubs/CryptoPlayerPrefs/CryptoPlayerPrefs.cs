@@ -7,7 +7,6 @@ using UnityEngine;
 public static class CryptoPlayerPrefs
 {
     public static bool HasKey(string key) => PlayerPrefs.HasKey(key);
-    public static void DeleteKey(string key) => PlayerPrefs.DeleteKey(key);
     public static void Save() => PlayerPrefs.Save();
     public static int GetInt(string key, int def = 0) => PlayerPrefs.GetInt(key, def);
     public static void SetInt(string key, int value) => PlayerPrefs.SetInt(key, value);

@@ -17,8 +17,8 @@ namespace Facebook.Unity
     public interface IResult { string Error { get; } string RawResult { get; } bool Cancelled { get; } }
     public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
     public interface IGraphResult : IResult { }
-    public interface IShareResult : IResult { string PostId { get; } }
-    public interface IAppRequestResult : IResult { string RequestID { get; } IEnumerable<string> To { get; } }
+    public interface IShareResult : IResult { }
+    public interface IAppRequestResult : IResult { }
 
     class Result : ILoginResult, IGraphResult, IShareResult, IAppRequestResult
     {
@@ -26,15 +26,11 @@ namespace Facebook.Unity
         public string RawResult { get; set; }
         public bool Cancelled { get; set; }
         public AccessToken AccessToken { get; set; }
-        public string PostId { get; set; }
-        public string RequestID { get; set; }
-        public IEnumerable<string> To { get; set; } = new string[0];
     }
 
     public class AccessToken
     {
         public string UserId { get; internal set; }
-        public string TokenString { get; internal set; }
         public static AccessToken CurrentAccessToken { get; internal set; }
     }
 
@@ -75,11 +71,10 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             if (!IsInitialized) throw new InvalidOperationException("FB.Init must be called first");
-            AccessToken.CurrentAccessToken = new AccessToken { UserId = Account.Id, TokenString = "local-token" };
+            AccessToken.CurrentAccessToken = new AccessToken { UserId = Account.Id };
             Debug.Log("[Facebook] logged in as " + Account.Name);
             callback?.Invoke(new Result { AccessToken = AccessToken.CurrentAccessToken, RawResult = JsonSerializer.Serialize(new { user_id = Account.Id }) });
         }
-        public static void LogOut() => AccessToken.CurrentAccessToken = null;
         public static void ActivateApp() { }
         public static void LogAppEvent(string name, float? value = null, Dictionary<string, object> parameters = null) => AppEvents.Add(name);
 
@@ -108,14 +103,14 @@ namespace Facebook.Unity
         public static void FeedShare(string toId = "", Uri link = null, string linkName = "", string linkCaption = "", string linkDescription = "", Uri picture = null, string mediaSource = "", FacebookDelegate<IShareResult> callback = null)
         {
             Debug.Log("[Facebook] shared: " + linkName);
-            callback?.Invoke(new Result { PostId = Account.Id + "_1", RawResult = "{\"id\":\"" + Account.Id + "_1\"}" });
+            callback?.Invoke(new Result { RawResult = "{\"id\":\"" + Account.Id + "_1\"}" });
         }
 
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
             var friends = (to ?? Account.Friends).ToList();
             Debug.Log("[Facebook] request '" + title + "' sent to " + friends.Count + " friends");
-            callback?.Invoke(new Result { RequestID = "1", To = friends, RawResult = JsonSerializer.Serialize(new { request = "1", to = friends }) });
+            callback?.Invoke(new Result { RawResult = JsonSerializer.Serialize(new { request = "1", to = friends }) });
         }
     }
 }
@@ -143,6 +138,5 @@ namespace Facebook.MiniJSON
                 default: return null;
             }
         }
-        public static string Serialize(object o) => JsonSerializer.Serialize(o);
     }
 }

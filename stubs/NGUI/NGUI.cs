@@ -37,22 +37,15 @@ public class UITexture : UIWidget
     public Texture mainTexture;
 }
 
-public class UIButton : MonoBehaviour
-{
-    public bool isEnabled = true;
-}
+public class UIButton : MonoBehaviour { }
 
 public class UIPanel : MonoBehaviour
 {
     public Vector2 clipOffset;
     public float alpha = 1;
-    public int depth;
 }
 
-public class UIGrid : MonoBehaviour
-{
-    public float cellWidth = 200, cellHeight = 200;
-}
+public class UIGrid : MonoBehaviour { }
 
 public class UIScrollView : MonoBehaviour { }
 
@@ -121,8 +114,6 @@ public abstract class UITweener : MonoBehaviour
     float startAt = -1;
     bool forward = true;
 
-    public float tweenFactor { get => factor; set { factor = Mathf.Clamp01(value); Sample(factor); } }
-
     void OnEnable() { if (startAt < 0) startAt = Time.time + delay; }
     void OnDisable() { startAt = -1; }
 
@@ -135,7 +126,6 @@ public abstract class UITweener : MonoBehaviour
         startAt = Time.time + delay;
         enabled = true;
     }
-    public void ResetToBeginning() { factor = forward ? 0 : 1; Sample(factor); }
 
     void Update()
     {
@@ -171,11 +161,9 @@ public abstract class UITweener : MonoBehaviour
 public class TweenPosition : UITweener
 {
     public Vector3 from, to;
-    public bool worldSpace;
     protected override void OnUpdate(float t)
     {
-        var v = Vector3.LerpUnclamped(from, to, t);
-        if (worldSpace) transform.position = v; else transform.localPosition = v;
+        transform.localPosition = Vector3.LerpUnclamped(from, to, t);
     }
 }
 public class TweenScale : UITweener
@@ -236,7 +224,6 @@ public static class Localization
         get => lang;
         set { lang = value; column = Array.IndexOf(languages, value); if (column < 0 && languages.Length > 0) column = 0; }
     }
-    public static string[] knownLanguages => languages;
 
     public static bool LoadCSV(TextAsset asset, bool merge = false)
     {
@@ -250,7 +237,6 @@ public static class Localization
         return true;
     }
 
-    public static bool Exists(string key) => table.ContainsKey(key);
     public static string Get(string key)
     {
         if (key != null && table.TryGetValue(key, out var vals) && column >= 0)

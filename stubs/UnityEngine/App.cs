@@ -14,12 +14,9 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
         public static int frameCount { get; internal set; }
         public static float timeScale = 1;
         public static float fixedDeltaTime = 0.02f;
-        public static float fixedTime => time;
         internal static void Reset() { time = deltaTime = unscaledDeltaTime = unscaledTime = 0; frameCount = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
         internal static void BeginFrame(float dt)
         {
@@ -44,11 +41,6 @@ namespace UnityEngine
         public static Touch GetTouch(int i) => current[i];
         public static bool GetKeyDown(KeyCode k) => keys.Contains(k);
         public static bool GetKey(KeyCode k) => keys.Contains(k);
-        public static bool GetKeyUp(KeyCode k) => false;
-        public static bool GetMouseButtonDown(int b) => false;
-        public static bool GetMouseButton(int b) => false;
-        public static Vector3 mousePosition => current.Count > 0 ? (Vector3)current[0].position : Vector3.zero;
-        public static bool multiTouchEnabled = true;
         /// <summary>The host's touch for the next frame.</summary>
         public static void SetTouch(Touch t) => current.Add(t);
         public static void SetKeyDown(KeyCode k) => keys.Add(k);
@@ -75,7 +67,6 @@ namespace UnityEngine
         public static int targetFrameRate = -1;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => true;
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static string persistentDataPath => Engine.DataPath;
@@ -92,7 +83,7 @@ namespace UnityEngine
         public static int sleepTimeout = SleepTimeout.SystemSetting;
     }
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
-    public static class SystemInfo { public static int systemMemorySize => 2048; public static string deviceUniqueIdentifier => "local-device"; }
+    public static class SystemInfo { public static int systemMemorySize => 2048; }
 
     /// <summary>Kept in a JSON file under Application.persistentDataPath, written at the end of each frame that changed it.</summary>
     public static class PlayerPrefs
@@ -116,8 +107,6 @@ namespace UnityEngine
         static void Set(string key, object v) { values[key] = JsonSerializer.SerializeToElement(v); dirty = true; }
 
         public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteKey(string key) { dirty |= values.Remove(key); }
-        public static void DeleteAll() { values.Clear(); dirty = true; }
         public static void Save() { dirty = true; Flush(); }
         public static int GetInt(string key, int def = 0) => values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : def;
         public static void SetInt(string key, int value) => Set(key, value);
@@ -162,8 +151,6 @@ namespace UnityEngine
             return null;
         }
         public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path) };
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest { asset = Load<T>(path) };
-        public static void UnloadUnusedAssets() { }
     }
 
     /// <summary>A web request answered by in-process handlers registered by host name; any other host answers with an error.</summary>

@@ -307,7 +307,6 @@ namespace UnityEngine
         // ---- Invoke and coroutines ----
         internal static void AddInvoke(MonoBehaviour b, string m, float time, float repeat) => invokes.Add((b, m, Time.time + time, repeat));
         internal static void CancelInvoke(MonoBehaviour b, string m) => invokes.RemoveAll(i => i.b == (object)b && (m == null || i.m == m));
-        internal static bool IsInvoking(MonoBehaviour b, string m) => invokes.Any(i => i.b == (object)b && i.m == m);
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {

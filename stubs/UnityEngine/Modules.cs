@@ -41,8 +41,7 @@ namespace UnityEngine.SocialPlatforms
 {
     public enum UserScope { Global, FriendsOnly }
     public enum TimeScope { Today, Week, AllTime }
-    public struct Range { public int from, count; public Range(int f, int c) { from = f; count = c; } }
-    public interface IUserProfile { string userName { get; } string id { get; } bool isFriend { get; } }
+    public interface IUserProfile { string userName { get; } string id { get; } }
     public interface ILocalUser : IUserProfile
     {
         void Authenticate(Action<bool> callback);
@@ -55,17 +54,13 @@ namespace UnityEngine.SocialPlatforms
         string id { get; set; }
         UserScope userScope { get; set; }
         TimeScope timeScope { get; set; }
-        Range range { get; set; }
         void LoadScores(Action<bool> callback);
         IScore localUserScore { get; }
-        IScore[] scores { get; }
-        bool loading { get; }
     }
     public interface IAchievement
     {
         string id { get; set; }
         double percentCompleted { get; set; }
-        bool completed { get; }
         void ReportProgress(Action<bool> callback);
     }
     public interface ISocialPlatform
@@ -107,7 +102,6 @@ namespace UnityEngine
         {
             public string userName => "LocalPlayer";
             public string id => "local-player";
-            public bool isFriend => false;
             public bool authenticated { get; private set; }
             public bool underage => false;
             public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
@@ -125,15 +119,11 @@ namespace UnityEngine
             public string id { get; set; }
             public UserScope userScope { get; set; }
             public TimeScope timeScope { get; set; }
-            public Range range { get; set; }
-            public bool loading => false;
             public IScore localUserScore { get; private set; }
-            public IScore[] scores { get; private set; } = new IScore[0];
             public void LoadScores(Action<bool> callback)
             {
                 owner.Boards.TryGetValue(id ?? "", out var b);
                 var ranked = (b ?? new Dictionary<string, long>()).OrderByDescending(kv => kv.Value).Select((kv, i) => new Score { leaderboardID = id, userID = kv.Key, value = kv.Value, rank = i + 1 }).ToArray();
-                scores = ranked;
                 localUserScore = ranked.FirstOrDefault(s => s.userID == owner.user.id) ?? new Score { leaderboardID = id, userID = owner.user.id, rank = 0 };
                 callback?.Invoke(owner.user.authenticated);
             }
@@ -143,7 +133,6 @@ namespace UnityEngine
             internal LocalLeaderboards owner;
             public string id { get; set; }
             public double percentCompleted { get; set; }
-            public bool completed => percentCompleted >= 100;
             public void ReportProgress(Action<bool> callback) => owner.ReportProgress(id, percentCompleted, callback);
         }
 

@@ -26,7 +26,6 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().Name + ")";
 
         public static void Destroy(Object o) => Engine.Destroy(o);
-        public static void Destroy(Object o, float t) => Engine.Destroy(o);
         public static void DontDestroyOnLoad(Object o) => Engine.Keep(o);
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
         public static Object Instantiate(Object original) => Engine.Clone(original, null);
@@ -190,7 +189,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
         public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
@@ -199,8 +197,6 @@ namespace UnityEngine
             Vector3 s = lossyScale, v = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x != 0 ? v.x / s.x : 0, s.y != 0 ? v.y / s.y : 0, s.z != 0 ? v.z / s.z : 0);
         }
-        public void Translate(Vector3 d) => position = position + d;
-        public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
     }
 
     public class Behaviour : Component
@@ -226,9 +222,7 @@ namespace UnityEngine
         public void InvokeRepeating(string method, float time, float repeatRate) => Engine.AddInvoke(this, method, time, repeatRate);
         public void CancelInvoke() => Engine.CancelInvoke(this, null);
         public void CancelInvoke(string method) => Engine.CancelInvoke(this, method);
-        public bool IsInvoking(string method) => Engine.IsInvoking(this, method);
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -77,7 +77,6 @@ namespace UnityEngine
         public Rigidbody rigidbody { get; internal set; }
         public Collider collider { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
     }
     public struct RaycastHit
     {
@@ -228,6 +227,5 @@ namespace UnityEngine
             }
             return found;
         }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance) => Raycast(origin, direction, out hit, maxDistance, ~0);
     }
 }

@@ -37,8 +37,6 @@ namespace UnityEngine
         readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
         public Texture mainTexture;
         public Vector2 mainTextureOffset;
-        public Vector2 mainTextureScale = Vector2.one;
-        public int renderQueue = 2000;
         public Material() { }
         public Material(Material source)
         {
@@ -50,8 +48,6 @@ namespace UnityEngine
         public Color GetColor(string n) => vectors.TryGetValue(n, out var v) ? (Color)v : Color.white;
         public void SetVector(string n, Vector4 v) => vectors[n] = v;
         public Vector4 GetVector(string n) => vectors.TryGetValue(n, out var v) ? v : (Vector4)Color.white;
-        public void SetFloat(string n, float f) => vectors[n] = new Vector4(f, 0, 0, 0);
-        public float GetFloat(string n) => vectors.TryGetValue(n, out var v) ? v.x : 0;
     }
 
     public class Renderer : Component
@@ -59,7 +55,6 @@ namespace UnityEngine
         public Material[] sharedMaterials = { new Material { name = "Default" } };
         bool instanced;
         public bool enabled = true;
-        public int sortingOrder;
         public Material sharedMaterial { get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null; set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; } }
         void Instance()
         {
@@ -69,7 +64,6 @@ namespace UnityEngine
         }
         public Material material { get { Instance(); return sharedMaterial; } set { instanced = true; sharedMaterial = value; } }
         public Material[] materials { get { Instance(); return (Material[])sharedMaterials.Clone(); } set { instanced = true; sharedMaterials = (Material[])value.Clone(); } }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
     public class MeshRenderer : Renderer { }
     public class TrailRenderer : Renderer { public float time = 1; public float startWidth = 1; public float endWidth; }
@@ -135,35 +129,29 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1, pitch = 1;
-        public bool loop, mute, playOnAwake;
+        public bool loop;
         float startedAt = float.NaN;
         public bool isPlaying => !float.IsNaN(startedAt) && clip != null && (loop || Time.time - startedAt < clip.length);
         public void Play() { startedAt = Time.time; }
         public void Stop() { startedAt = float.NaN; }
-        public void Pause() { startedAt = float.NaN; }
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
         public static void PlayClipAtPoint(AudioClip c, Vector3 at) { }
     }
-    public class AudioListener : Behaviour { public static float volume = 1; public static bool pause; }
+    public class AudioListener : Behaviour { public static float volume = 1; }
 
     public class ParticleSystem : Component
     {
         public Color startColor = Color.white;
         public float startSize = 1;
-        public float startSpeed = 1;
-        public float startLifetime = 1;
         public bool enableEmission = true;
         public bool loop = true;
         public float duration = 1;
         public int particleCount { get; private set; }
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
         public void Play() => isPlaying = true;
         public void Play(bool withChildren) { foreach (var p in GetComponentsInChildren<ParticleSystem>()) p.isPlaying = true; }
         public void Stop() => isPlaying = false;
-        public void Stop(bool withChildren) { foreach (var p in GetComponentsInChildren<ParticleSystem>()) p.isPlaying = false; }
-        public void Clear() => particleCount = 0;
         public void Emit(int count) => particleCount += count;
     }
     /// <summary>The legacy particle emitter: holds its settings.</summary>
