@@ -31,9 +31,14 @@ namespace Host
             for (int i = 0; i < frames && !Engine.QuitRequested; i++) Engine.Frame(FrameTime);
         }
 
-        /// <summary>The active object of that name, or of that path's end ("EggCard2/Button"); listeners first.</summary>
+        /// <summary>The active object on screen of that name, or of that path's end ("EggCard2/Button"); listeners first.</summary>
         public static GameObject Find(string name) =>
-            Engine.SceneObjects().Where(g => g.activeInHierarchy && PathOf(g).EndsWith("/" + name)).OrderBy(g => g.GetComponent<UIEventListener>() == null).FirstOrDefault();
+            Seen().Where(g => PathOf(g).EndsWith("/" + name)).OrderBy(g => g.GetComponent<UIEventListener>() == null).FirstOrDefault();
+
+        /// <summary>The active objects that the UI camera puts on the screen: the interface's root is the screen's
+        /// centre and a unit is a pixel, so what the game slides further than half the screen away is off it.</summary>
+        static System.Collections.Generic.IEnumerable<GameObject> Seen() => Engine.SceneObjects().Where(g => g.activeInHierarchy
+            && Math.Abs(g.transform.position.x) <= Screen.width / 2f && Math.Abs(g.transform.position.y) <= Screen.height / 2f);
 
         static string PathOf(GameObject g) => (g.transform.parent == null ? "" : PathOf(g.transform.parent.gameObject)) + "/" + g.name;
 
@@ -49,6 +54,16 @@ namespace Host
                     var g = Find(arg);
                     if (g == null) { Console.WriteLine("> nothing active named " + arg); Wait(FrameTime); return true; }
                     Engine.Click(g);
+                    Wait(FrameTime);
+                    return true;
+                case "drag":
+                    var held = Find(arg.Split(' ')[0]);
+                    var strip = held?.GetComponent<UIDragScrollView>()?.scrollView;
+                    if (strip == null) { Console.WriteLine("> nothing on screen to drag named " + arg); Wait(FrameTime); return true; }
+                    held.SendMessage("OnPress", true);
+                    Wait(0.1f);
+                    strip.transform.localPosition += new Vector3(float.Parse(arg.Split(' ')[1], CultureInfo.InvariantCulture), 0, 0);
+                    held.SendMessage("OnPress", false);
                     Wait(FrameTime);
                     return true;
                 case "tap":
@@ -82,7 +97,7 @@ namespace Host
         /// <summary>The scene, every active label's text and every clickable object's name.</summary>
         public static string Show()
         {
-            var objs = Engine.SceneObjects().Where(g => g.activeInHierarchy).ToList();
+            var objs = Seen().ToList();
             var labels = objs.SelectMany(g => g.GetComponents<UILabel>()).Where(l => l.enabled && !string.IsNullOrEmpty(l.text));
             var clickable = objs.Where(g => g.GetComponent<UIEventListener>() != null || g.GetComponents<MonoBehaviour>().Any(m => Engine.Handles(m, "OnClick") || Engine.Handles(m, "OnPress")));
             return "scene: " + Application.loadedLevelName + " (time " + Time.time.ToString("F1", CultureInfo.InvariantCulture) + ")\n" +

@@ -11,7 +11,7 @@ public class CoolDownClicked : MonoBehaviour
     public UIButton Button;
     public UILabel PriceLabel;
 
-    void Start()
+    void Awake()
     {
         Button.gameObject.SetActive(false);
         MainMenuHandler.SetCoolDownActive += Show;

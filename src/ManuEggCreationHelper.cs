@@ -7,15 +7,8 @@ using UnityEngine;
 /// </summary>
 public class ManuEggCreationHelper : MonoBehaviour
 {
-    public EggCardHandler[] EggCards;
-
-    void Start()
-    {
-        foreach (var card in EggCards)
-        {
-            UIEventListener.Get(card.Button.gameObject).onClick += CardClicked;
-        }
-    }
+    public EggCardHandler EggCardPref;
+    private EggCardHandler[] EggCards = new EggCardHandler[0];
 
     void OnDestroy()
     {
@@ -30,16 +23,22 @@ public class ManuEggCreationHelper : MonoBehaviour
     /// </summary>
     public void InitWithRace(EggRaceData race, GameObject shownEggModel)
     {
+        // Each race gets new cards from the prefab, so nothing of the previous race's cards carries over.
+        OnDestroy();
+        foreach (var card in EggCards)
+        {
+            Destroy(card.gameObject);
+        }
+        EggCards = new EggCardHandler[race.GuyList.Length];
         for (int i = 0; i < EggCards.Length; i++)
         {
-            var card = EggCards[i];
-            card.gameObject.SetActive(i < race.GuyList.Length);
-            if (i < race.GuyList.Length)
-            {
-                card.EggCardIndex = i;
-                card.InitWithEgg(race.GuyList[i]);
-                card.StartComeInFromBelowAnimation();
-            }
+            var card = EggCards[i] = Instantiate(EggCardPref);
+            card.name = "EggCard" + i;
+            card.transform.SetParent(transform, false);
+            UIEventListener.Get(card.Button.gameObject).onClick += CardClicked;
+            card.EggCardIndex = i;
+            card.InitWithEgg(race.GuyList[i]);
+            card.StartComeInFromBelowAnimation();
         }
 
         if (shownEggModel != null)

@@ -46,7 +46,7 @@ namespace Tests
         [Fact]
         public void SoundMusicAndLanguageAreKeptAcrossARestart()
         {
-            var play = Menu().Do("click SoundButton", "click LanguageButton");
+            var play = Menu().Do("click SideMenuButton", "wait 1", "click SoundButton", "click LanguageButton");
             Assert.Equal(0, AudioListener.volume);
             Assert.Equal("Turkish", Localization.language);
             Assert.Equal("Tavuk", Localization.Get("Chicken"));
@@ -55,7 +55,7 @@ namespace Tests
             Assert.False(MusicManager.Instance.IsMusicOn);
             Assert.Equal(SystemLanguage.Turkish, FacebookManager.LanguageToUse);
             Assert.Equal("MusicIcons1", MainMenuHandler.Instance.MusicButton.transform.GetChild(0).GetComponent<UI2DSprite>().sprite2D.name);
-            play.Do("click LoginGuest", "wait 2", "click SoundButton", "click MusicButton");
+            play.Do("click LoginGuest", "wait 2", "click SideMenuButton", "wait 1", "click SoundButton", "click MusicButton");
             Assert.Equal(1, AudioListener.volume);
             Assert.True(MusicManager.Instance.GetComponent<AudioSource>().isPlaying);
         }

@@ -44,9 +44,17 @@ namespace Tests
             return play.Do("wait 5", "click LoginGuest", "wait 2");
         }
 
+        /// <summary>From the menu's play button to a race's fighters: the strip opens on the Chicken and is flicked one race at a time.</summary>
+        public Play Race(string race)
+        {
+            Do("click PlayButton", "wait 2");
+            for (int i = 0; i < (int)Enum.Parse<RaceTypes>(race); i++) Do($"drag {(RaceTypes)i}Card -100", "wait 1");
+            return Do($"click {race}Card", "wait 1");
+        }
+
         /// <summary>From the menu's play button to a running round with a race's first fighter.</summary>
         public Play Fight(string race = "Chicken") =>
-            Do("click PlayButton", "wait 2", $"click {race}Card", "wait 1", "click EggCard0/Button", "wait 1", "click FightButton", "wait 4").Ready();
+            Race(race).Do("click EggCard0/Button", "wait 1", "click FightButton", "wait 4").Ready();
 
         /// <summary>Waits for the round to run with no super power on (the AI fires its full bar first).</summary>
         public Play Ready()

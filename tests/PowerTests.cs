@@ -8,10 +8,11 @@ namespace Tests
         static Play FightAs(RaceTypes race)
         {
             var play = Play.Menu(() => { ObjManager.CurrentLevel = 20; Play.One<EggTypeManager>().EggRace[(int)race].isBought = true; });
-            play.Do("click PlayButton", "wait 2", $"click {race}Card", "wait 1", "click EggCard0/Button", "wait 1", "click FightButton", "wait 4");
+            play.Race(race.ToString()).Do("click EggCard0/Button", "wait 1", "click FightButton");
+            while (!GameManager.GameInProgress) play.Do("wait 0.1");
             Assert.Equal(race, GameManager.Instance.EggControllerUser.SelectedEgg.Race.RaceType);
             GameManager.Instance.EggControllerOpponent.GetComponentInChildren<EggAIDiveKick>().enabled = false;
-            while (!GameManager.GameInProgress || EggSuperPowerController.PowerActive) play.Do("wait 0.1");
+            while (EggSuperPowerController.PowerActive) play.Do("wait 0.1");
             return play;
         }
 

@@ -6,15 +6,15 @@ namespace Tests
 {
     public class SelectionTests
     {
-        static Play RaceStrip(int gold, int level = 1)
+        static Play Menu(int gold, int level = 1)
         {
-            return Play.Menu(() => { UserManager.GoldCount = gold; ObjManager.CurrentLevel = level; }).Do("click PlayButton", "wait 2");
+            return Play.Menu(() => { UserManager.GoldCount = gold; ObjManager.CurrentLevel = level; });
         }
 
         [Fact]
         public void ABoughtRaceOpensItsFightersAndABoughtFighterOpensTheFightButton()
         {
-            var play = RaceStrip(0).Do("click ChickenCard", "wait 1");
+            var play = Menu(0).Race("Chicken");
             Assert.Equal(Stage.EggSelect, MainMenuHandler.Instance.CurrentStage);
             Assert.Equal("Chicken", GameObject.Find("NameLabel").GetComponent<UILabel>().text);
             var chicken = Play.One<EggTypeManager>().EggRace[0];
@@ -27,7 +27,7 @@ namespace Tests
         [Fact]
         public void BuyingARaceAndAFighterWithGold()
         {
-            var play = RaceStrip(2000, level: 5).Do("click DuckCard");
+            var play = Menu(2000, level: 5).Race("Duck");
             var duck = Play.One<EggTypeManager>().EggRace[1];
             Assert.Equal(duck.Price + " gold", YesNoHandle.Instance.PriceLabel.text);
             play.Do("click YesButton", "wait 1");
@@ -47,9 +47,8 @@ namespace Tests
         [Fact]
         public void TooLittleGoldTakesNothingAndOpensTheShop()
         {
-            var play = RaceStrip(50, level: 3);
+            var play = Menu(50, level: 3).Race("Duck");
             var duck = Play.One<EggTypeManager>().EggRace[1];
-            play.Do("click DuckCard", "wait 1");
             Assert.False(duck.isBought);
             Assert.Equal(50, UserManager.GoldCount);
             Assert.False(YesNoHandle.Instance.Dialog.activeSelf);
@@ -61,11 +60,11 @@ namespace Tests
         [Fact]
         public void CoolingAHotFighterTakesTheEnergyAndClearsTheHeat()
         {
-            var play = RaceStrip(0);
+            var play = Menu(0);
             var guy = UserManager.Instance.ChoosenEggGuy;
             guy.CurrentHeat = 1;
             UserManager.EnergyCount = 5;
-            play.Do("click ChickenCard", "wait 1");
+            play.Race("Chicken");
             Assert.True(GameObject.Find("CoolDownButton") != null);
             play.Do("click CoolDownButton", "wait 1");
             Assert.Equal(0, guy.CurrentHeat);

@@ -46,7 +46,7 @@ namespace Tests
         [Fact]
         public void TheHelpButtonReplaysTheTutorialAndLeavingItReturnsToTheMenu()
         {
-            var play = new Play(tutorialDone: true).Do("wait 6", "click LoginGuest", "wait 2", "click HelpButton", "wait 1");
+            var play = new Play(tutorialDone: true).Do("wait 6", "click LoginGuest", "wait 2", "click SideMenuButton", "wait 1", "click HelpButton", "wait 1");
             Assert.Equal("LoadingFromMenuToGame", play.Scene);
             play.Do("wait 7", "click ClickToButton", "wait 6");
             Assert.True(TutorialManager.TutorialInAction);

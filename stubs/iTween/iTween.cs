@@ -151,7 +151,7 @@ public class iTween : MonoBehaviour
         if (kind == Kind.Shake)
         {
             var s = amount * (1 - p);
-            transform.localPosition = (p >= 1) ? from : from + new Vector3(UnityEngine.Random.Range(-s.x, s.x), UnityEngine.Random.Range(-s.y, s.y), UnityEngine.Random.Range(-s.z, s.z));
+            Apply((p >= 1) ? from : from + new Vector3(UnityEngine.Random.Range(-s.x, s.x), UnityEngine.Random.Range(-s.y, s.y), UnityEngine.Random.Range(-s.z, s.z)));
         }
         else Apply(Vector3.LerpUnclamped(from, to, Ease(ease, p)));
         if (p >= 1)
