@@ -12,7 +12,7 @@ namespace Tests
             while (!GameManager.GameInProgress) play.Do("wait 0.1");
             Assert.Equal(race, GameManager.Instance.EggControllerUser.SelectedEgg.Race.RaceType);
             GameManager.Instance.EggControllerOpponent.GetComponentInChildren<EggAIDiveKick>().enabled = false;
-            while (EggSuperPowerController.PowerActive) play.Do("wait 0.1");
+            while (EggSuperPowerController.PowerActive || GameManager.Instance.EggControllerUser.SuperPowerController.Frozen) play.Do("wait 0.1");
             return play;
         }
 
@@ -34,6 +34,23 @@ namespace Tests
             Assert.False(user.SuperPowerController.Frozen);
             Assert.False(user.GetComponent<Rigidbody>().isKinematic);
             Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void TheSnakesPowerEndsAfterAJumpFromUnderTheGroundAndTheEggLandsAgain()
+        {
+            var play = FightAs(RaceTypes.Snake);
+            var user = GameManager.Instance.EggControllerUser;
+            GameEventManager.TriggerSuperBarFillUser(1);
+            play.Do("click PowerButton", "wait 1.5");
+            var target = Camera.main.WorldToScreenPoint(GameManager.Instance.EggControllerOpponent.transform.position);
+            play.Do($"tap {target.x:F0} {target.y:F0}", "wait 0.1");
+            Assert.True(user.transform.position.y > -10.4f);
+            play.Do("wait 6");
+            Assert.False(EggSuperPowerController.PowerActive);
+            play.Do("wait 1");
+            Assert.False(user.GetComponent<Rigidbody>().isKinematic);
+            Assert.InRange(user.transform.position.y, 0.5f, 3f);
         }
 
         [Fact]

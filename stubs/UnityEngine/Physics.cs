@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's physics, plain: rigid bodies move by their velocity under gravity,
-// spheres collide with spheres and with planes (any other collider), contacts raise OnCollisionEnter/Stay/Exit.
+// spheres collide with spheres and with planes (any other collider) unless their layers are set apart,
+// contacts raise OnCollisionEnter/Stay/Exit.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -90,7 +91,14 @@ namespace UnityEngine
         /// <summary>Bodies this close count as touching, so a body at rest keeps one contact.</summary>
         const float ContactOffset = 0.01f;
         static Dictionary<(Collider, Collider), ContactPoint> touching = new Dictionary<(Collider, Collider), ContactPoint>();
-        internal static void Reset() { gravity = new Vector3(0, -9.81f, 0); touching.Clear(); }
+        /// <summary>The pairs of layers that the project's settings keep from colliding.</summary>
+        static HashSet<(int, int)> ignored = new HashSet<(int, int)>();
+        internal static void Reset() { gravity = new Vector3(0, -9.81f, 0); touching.Clear(); ignored.Clear(); }
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { ignored.Add((layer1, layer2)); ignored.Add((layer2, layer1)); }
+            else { ignored.Remove((layer1, layer2)); ignored.Remove((layer2, layer1)); }
+        }
 
         static List<Collider> Colliders() => Engine.LiveComponents().OfType<Collider>().Where(c => c.enabledValue && !c.isTrigger && c.gameObject.activeInHierarchy).ToList();
 
@@ -114,7 +122,7 @@ namespace UnityEngine
             foreach (var a in spheres)
                 foreach (var b in cols)
                 {
-                    if (a == b || (b is SphereCollider && now.ContainsKey((b, a)))) continue;
+                    if (a == b || (b is SphereCollider && now.ContainsKey((b, a))) || ignored.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if (ra == rb) continue;
                     bool da = ra != null && !ra.isKinematic, db = rb != null && !rb.isKinematic;
