@@ -56,18 +56,15 @@ namespace Tests
         }
 
         [Fact]
-        public void TheHighestRankIsTakenAcrossTheBoards()
+        public void TheBestRankAmongTheOtherPlayersScoresIsShown()
         {
-            var play = new Play(tutorialDone: true);
-            var local = (LocalLeaderboards)Social.Active;
-            local.Boards["YOUR_LEADERBOARD_ID_WEALTH"] = new System.Collections.Generic.Dictionary<string, long> { ["a"] = 100000 };
-            local.Boards["YOUR_LEADERBOARD_ID_LEVEL"] = Enumerable.Range(0, 5).ToDictionary(i => "p" + i, i => (long)(50 + i));
-            play.Do("wait 1");
-            UserManager.GoldCount = 500;
+            var play = new Play(tutorialDone: true).Do("wait 1");
+            UserManager.GoldCount = 2000;
             ObjManager.CurrentLevel = 3;
             play.Do("wait 6");
-            Assert.Equal(2, GameCenterManager.Instance.HighestRank);
-            Assert.Equal("Wealth rank: 2", GameObject.Find("LeaderBoardLabel").GetComponent<UILabel>().text);
+            // 2000 gold passes the one player worth less (1600); level 3 passes nobody.
+            Assert.Equal(12, GameCenterManager.Instance.HighestRank);
+            Assert.Equal("Wealth rank: 12", GameObject.Find("LeaderBoardLabel").GetComponent<UILabel>().text);
         }
 
         [Fact]

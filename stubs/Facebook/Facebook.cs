@@ -85,6 +85,7 @@ namespace Facebook.Unity
             else if (method == HttpMethod.POST && query.TrimStart('/') == "me/scores" && formData != null && formData.TryGetValue("score", out var score))
             {
                 PostedScores.Add(score);
+                Debug.Log("[Facebook] score posted: " + score);
                 r.RawResult = "{\"success\":true}";
             }
             else if (method == HttpMethod.GET && query.TrimStart('/').StartsWith("me"))

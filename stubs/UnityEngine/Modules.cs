@@ -146,6 +146,7 @@ namespace UnityEngine
         public void ReportProgress(string id, double percent, Action<bool> callback)
         {
             if (!user.authenticated) { callback?.Invoke(false); return; }
+            Engine.Log("[Achievement] " + id + " " + percent + "%");
             Achievements[id] = Math.Max(percent, Achievements.TryGetValue(id, out var p) ? p : 0);
             callback?.Invoke(true);
         }
