@@ -164,9 +164,9 @@ public class EggCardHandler : MonoBehaviour
             // Remaining cool-down in seconds, counted down once a second by FillHeatBarLabel.
             totalSecondsToCoolDown = (int)(EggGuyInside.GetRemainingMinsToCool()*60f);
             var timeForAUnitToCool = EggGuyInside.Race.MinutesNeededForFullFill/(float) EggGuyInside.Race.CoolEnergyCount;
-            // Time until the next unit cools, used to schedule the next CheckHeat; the half-second
+            // Minutes until the next unit cools, used to schedule the next CheckHeat; the half-second
             // margin makes sure the heat has dropped by then.
-            float restTime = totalSecondsToCoolDown%timeForAUnitToCool;
+            float restTime = (totalSecondsToCoolDown/60f)%timeForAUnitToCool;
             FillHeatBarLabel();
             Invoke("CheckHeat", restTime*60f + 0.5f);
             CancelInvoke("FillHeatBarLabel");

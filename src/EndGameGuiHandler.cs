@@ -267,9 +267,6 @@ public class EndGameGuiHandler : MonoBehaviour
 		reward = MatchManager.CollectedGold;
 		reward *= multiplier;
 		TotalReward += reward;
-		// This counter is increased here and again after the coins are paid, so a nonzero total is
-		// added twice.
-		CryptoPlayerPrefs.SetInt("CollectXCoins", CryptoPlayerPrefs.GetInt("CollectXCoins", 0) + TotalReward);
 
 		if (reward != 0)
 		{

@@ -47,8 +47,7 @@ public class EveryplayHelper : Singleton<EveryplayHelper> {
     }
 
     private void HandleGameEnded() {
-        // Player1WinCount is passed for both scores, so the metadata Outcome is always "lost".
-        StopRecording(MatchManager.Instance.Player1WinCount, MatchManager.Instance.Player1WinCount);
+        StopRecording(MatchManager.Instance.Player1WinCount, MatchManager.Instance.Player2WinCount);
         RewardCanBeGiven = true;
     }
 

@@ -124,9 +124,10 @@ public class FacebookManager : Singleton<FacebookManager> {
                 CryptoPlayerPrefsX.SetBool("ShouldShowLoginScreen", false);
             }
 
-            // These handlers are added on each successful login, so repeated logins add them
-            // again.
+            // Taken off before they are added, so repeated logins keep one of each.
+            ObjManager.LevelChanged -= SendLevelAsScore;
             ObjManager.LevelChanged += SendLevelAsScore;
+            MatchManager.GameEnded -= PostEndGameResult;
             MatchManager.GameEnded += PostEndGameResult;
         } else {
             print("Facebook login failed!");

@@ -28,7 +28,7 @@ namespace Tests
         {
             var play = Fight();
             CryptoPlayerPrefsX.SetBool("HasCoinDubler", doubler);
-            int gold = UserManager.GoldCount;
+            int gold = UserManager.GoldCount, coins = CryptoPlayerPrefs.GetInt("CollectXCoins");
             WinMatch(play);
             var end = Object.FindObjectOfType<EndGameGuiHandler>();
             int lines = Shown(end.WinPriceLabel) + Shown(end.FirstHitPriceLabel) + Shown(end.ComboPriceLabel)
@@ -39,6 +39,7 @@ namespace Tests
             Assert.True(end.MainMenuButton.gameObject.activeSelf);
             play.Do("wait 3");
             Assert.Equal(gold + lines, UserManager.GoldCount);
+            Assert.Equal(coins + lines, CryptoPlayerPrefs.GetInt("CollectXCoins"));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using Host;
 using UnityEngine;
 using Xunit;
 using Stage = MainMenuHandler.MenuStages;
@@ -55,6 +56,19 @@ namespace Tests
             Assert.True(StoreHandler.Instance.ShopPanel.activeSelf);
             Assert.Equal((duck.Price - 50).ToString(), StoreHandler.Instance.MissingLabel.text);
             Assert.Equal("500", StoreHandler.Instance.Cards[0].AmountLabel.text);
+        }
+
+        [Fact]
+        public void AHotCardCountsDownToItsNextUnitWithoutCheckingEarly()
+        {
+            var play = Menu(0);
+            UserManager.Instance.ChoosenEggGuy.CurrentHeat = 25 / 30f;
+            play.Race("Chicken");
+            var label = GameHost.Find("EggCard0/ClearItems/HeatLabel").GetComponent<UILabel>();
+            var left = System.TimeSpan.Parse(label.text);
+            // 25 of the Chicken's 30 minutes are left, so the next unit cools in 5 minutes: no check resets the count before.
+            play.Do("wait 60");
+            Assert.InRange((left - System.TimeSpan.Parse(label.text)).TotalSeconds, 58, 62);
         }
 
         [Fact]

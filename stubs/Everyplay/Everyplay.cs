@@ -1,6 +1,6 @@
 // Stand-in for the Everyplay recording plug-in (device recording and video service, plain): recording is supported;
 // start, pause, resume, stop and metadata are kept; TakeThumbnail raises ThumbnailTextureReady; PlayLastRecording
-// with a recording raises UploadDidStart then UploadDidComplete.
+// with a recording prints the video's metadata and raises UploadDidStart then UploadDidComplete.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -35,7 +35,7 @@ public static class Everyplay
     {
         if (!HasRecording) return;
         int id = ++videos;
-        Debug.Log("[Everyplay] uploading video " + id);
+        Debug.Log("[Everyplay] uploading video " + id + ": " + string.Join(", ", System.Linq.Enumerable.Select(Metadata, kv => kv.Key + " " + kv.Value)));
         UploadDidStart?.Invoke(id);
         UploadDidComplete?.Invoke(id);
     }
