@@ -17,6 +17,18 @@ namespace Tests
         static void CrackOpponent() => Play.Crack(GameManager.Instance.EggControllerOpponent);
 
         [Fact]
+        public void NoObjectiveIsFinishedWhenItIsGiven()
+        {
+            for (int level = 1; level <= 12; level++)
+            {
+                var save = System.IO.Directory.CreateTempSubdirectory().FullName;
+                System.IO.File.WriteAllText(System.IO.Path.Combine(save, "PlayerPrefs.json"), "{\"TutorialDone\":1,\"Level\":" + level + "}");
+                new Play(save).Do("wait 2");
+                Assert.False(ObjManager.Instance.CheckAndRewardObjectiveCompletion(), "level " + level);
+            }
+        }
+
+        [Fact]
         public void ACompletedObjectivePaysLevelsUpOnceAndIsReplaced()
         {
             var play = Menu();
