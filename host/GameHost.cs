@@ -68,7 +68,7 @@ namespace Host
                     return true;
                 case "tap":
                     var xy = arg.Split(' ').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-                    Input.SetTouch(new Touch { position = new Vector2(xy[0], xy[1]), phase = TouchPhase.Began, tapCount = 1 });
+                    Input.SetTouch(new Touch { position = new Vector2(xy[0], xy[1]), phase = TouchPhase.Began });
                     Wait(FrameTime);
                     return true;
                 case "key":

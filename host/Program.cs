@@ -9,8 +9,8 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            string save = Environment.GetEnvironmentVariable("EGGFIGHT_SAVE_DIR");
-            if (string.IsNullOrEmpty(save)) save = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".eggfight");
+            string save = Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
+            if (string.IsNullOrEmpty(save)) save = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game");
             Directory.CreateDirectory(save);
             Console.WriteLine("save folder: " + save);
             var host = new GameHost(save);

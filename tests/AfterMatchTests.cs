@@ -43,6 +43,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TheVideoButtonUploadsTheWonMatchAndPaysItsRewardOnce()
+        {
+            var play = WinMatch(Fight());
+            int gold = UserManager.GoldCount;
+            var log = new System.Collections.Generic.List<string>();
+            Engine.Logged += log.Add;
+            play.Do("click EveryplayButton", "wait 1", "click EveryplayButton", "wait 1");
+            Engine.Logged -= log.Add;
+            Assert.Contains(log, l => l.StartsWith("[Everyplay] uploading video 1") && l.Contains("Outcome won"));
+            Assert.Equal(gold + 100, UserManager.GoldCount);
+        }
+
+        [Fact]
         public void NextFightWithAHotFighterAndTooLittleEnergyTakesNothingAndOpensTheShop()
         {
             var play = Fight();

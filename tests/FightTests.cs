@@ -41,15 +41,13 @@ namespace Tests
             var user = GameManager.Instance.EggControllerUser;
             var opponent = GameManager.Instance.EggControllerOpponent;
             opponent.GetComponentInChildren<EggAIDiveKick>().enabled = false;
-            bool? expected = null;
-            MatchManager.RoundEnded += () => expected ??= user.Health / user.MaxHealth > opponent.Health / opponent.MaxHealth;
-            // The player keeps more of its health but less in points than the opponent.
-            user.healthReduce(new EggController.HealthReductionMessage(2, user.transform.position));
-            opponent.healthReduce(new EggController.HealthReductionMessage(12, opponent.transform.position));
+            // The player keeps 70% of its health, the opponent 80% of a smaller health: fewer points, a larger share.
+            user.healthReduce(new EggController.HealthReductionMessage(user.MaxHealth * 3 / 10, user.transform.position));
+            opponent.healthReduce(new EggController.HealthReductionMessage(opponent.MaxHealth / 5, opponent.transform.position));
+            Assert.True(opponent.Health < user.Health);
             while (GameManager.GameInProgress) play.Do("wait 1");
             Assert.Equal(0, GameManager.TimeReaminingForEndOfRound);
-            Assert.NotNull(expected);
-            Assert.Equal(expected, MatchManager.LastWinnerWasUser);
+            Assert.False(MatchManager.LastWinnerWasUser);
             Assert.Equal("TimeOutTexture", FightTextController.Instance.FightTextSprite.sprite2D.name);
         }
 

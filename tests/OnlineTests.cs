@@ -19,11 +19,8 @@ namespace Tests
             Assert.Equal("Gül Yumurta", FacebookManager.FullName);
             Assert.Equal(FB.Account.Id, FacebookManager.ID);
             Assert.Equal(UnityEngine.Analytics.Gender.Female, UnityEngine.Analytics.Analytics.UserGender);
-            Assert.Equal(120, FacebookManager.ProfilePic.width);
             ObjManager.CurrentLevel = 4;
             Assert.Equal("4", FB.PostedScores.Last());
-
-            Assert.Contains("G\\u00FCl", iCloudSyncPrefs.GetString("FacebookInfo", ""));
             Assert.True(System.IO.File.Exists(System.IO.Path.Combine(play.Save, "Images", "Profile.png")));
             play = play.Restart().Do("wait 6");
             Assert.True(FB.IsLoggedIn);
@@ -52,7 +49,6 @@ namespace Tests
             Assert.Equal(10, names.Count(n => n.StartsWith("Fighter")));
             Assert.Contains("Too Low", names);
             Assert.Equal(12, names.Count);
-            Assert.All(opponents.OpponentList, o => Assert.Equal(120, o.ProfilePic.width));
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace Tests
 
         public Play(string save = null, bool tutorialDone = false)
         {
-            Save = save ?? Path.Combine(Path.GetTempPath(), "eggfight-test-" + Guid.NewGuid().ToString("N"));
+            Save = save ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Save);
             if (tutorialDone && !File.Exists(Path.Combine(Save, "PlayerPrefs.json")))
                 File.WriteAllText(Path.Combine(Save, "PlayerPrefs.json"), "{\"TutorialDone\":1}");

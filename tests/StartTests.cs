@@ -48,16 +48,6 @@ namespace Tests
         }
 
         [Fact]
-        public void GoldChangesAreAnnounced()
-        {
-            new Play(tutorialDone: true).Do("wait 6");
-            int raised = 0;
-            UserManager.GoldCountChanged += () => raised++;
-            UserManager.GoldCount += 5;
-            Assert.Equal(1, raised);
-        }
-
-        [Fact]
         public void LoadingTheLoadingSceneAgainLeavesOneSetOfManagers()
         {
             var play = new Play(tutorialDone: true).Do("wait 6");

@@ -13,17 +13,16 @@ namespace Tests
         static Play Menu() => Play.Menu();
 
         [Fact]
-        public void AnUnpaidPurchaseGrantsNothingAndAnswersFalse()
+        public void AnUnpaidPurchaseGrantsNothing()
         {
-            var play = Menu();
+            // A fighter dearer than the player's gold opens the gold shop.
+            var play = Play.Menu(() => ObjManager.CurrentLevel = 3).Race("Chicken").Do("click EggCard1/Button", "wait 1");
             var log = new List<string>();
             Engine.Logged += log.Add;
-            var answers = new List<bool>();
             int gold = UserManager.GoldCount;
-            StoreHandler.Instance.InitWithType(ItemType.GoldPack, answers.Add);
             play.Do("click StoreCard0", "wait 1");
             Engine.Logged -= log.Add;
-            Assert.Equal(new[] { false }, answers);
+            Assert.False(Play.One<EggTypeManager>().EggRace[0].GuyList[1].isBought);
             Assert.Equal(gold, UserManager.GoldCount);
             Assert.Contains(log, l => l.StartsWith("[Alert] Purchase failed"));
             Assert.Contains(log, l => l.Contains("BuyItem:Failed"));

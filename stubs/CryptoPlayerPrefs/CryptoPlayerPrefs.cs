@@ -28,5 +28,4 @@ public static class CryptoPlayerPrefsX
         string s = PlayerPrefs.GetString(key, null);
         return string.IsNullOrEmpty(s) ? new string[0] : s.Split('\n');
     }
-    public static void SetStringArray(string key, string[] values) => PlayerPrefs.SetString(key, string.Join("\n", values));
 }

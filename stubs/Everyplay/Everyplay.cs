@@ -1,5 +1,5 @@
 // Stand-in for the Everyplay recording plug-in (device recording and video service, plain): recording is supported;
-// start, pause, resume, stop and metadata are kept; TakeThumbnail raises ThumbnailTextureReady; PlayLastRecording
+// start, stop and metadata are kept (pause and resume change nothing); TakeThumbnail raises ThumbnailTextureReady; PlayLastRecording
 // with a recording prints the video's metadata and raises UploadDidStart then UploadDidComplete.
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,21 +14,20 @@ public static class Everyplay
     public static event UploadDidCompleteDelegate UploadDidComplete;
 
     public static bool IsRecording { get; private set; }
-    public static bool IsPaused { get; private set; }
     public static bool HasRecording { get; private set; }
     public static Dictionary<string, object> Metadata { get; private set; } = new Dictionary<string, object>();
     static Texture2D thumbnailTarget;
     static int videos;
 
-    public static void Reset() { ThumbnailTextureReady = null; UploadDidStart = null; UploadDidComplete = null; IsRecording = IsPaused = HasRecording = false; Metadata = new Dictionary<string, object>(); videos = 0; }
+    public static void Reset() { ThumbnailTextureReady = null; UploadDidStart = null; UploadDidComplete = null; IsRecording = HasRecording = false; Metadata = new Dictionary<string, object>(); videos = 0; }
     public static bool IsRecordingSupported() => true;
     public static bool IsSupported() => true;
     public static void SetDisableSingleCoreDevices(bool v) { }
     public static void SetThumbnailTargetTexture(Texture2D t) => thumbnailTarget = t;
-    public static void StartRecording() { IsRecording = true; IsPaused = false; HasRecording = false; Metadata = new Dictionary<string, object>(); }
-    public static void StopRecording() { if (IsRecording) HasRecording = true; IsRecording = IsPaused = false; }
-    public static void PauseRecording() { if (IsRecording) IsPaused = true; }
-    public static void ResumeRecording() { IsPaused = false; }
+    public static void StartRecording() { IsRecording = true; HasRecording = false; Metadata = new Dictionary<string, object>(); }
+    public static void StopRecording() { if (IsRecording) HasRecording = true; IsRecording = false; }
+    public static void PauseRecording() { }
+    public static void ResumeRecording() { }
     public static void SetMetadata(Dictionary<string, object> data) { foreach (var kv in data) Metadata[kv.Key] = kv.Value; }
     public static void TakeThumbnail() => ThumbnailTextureReady?.Invoke(thumbnailTarget ?? new Texture2D(195, 110), false);
     public static void PlayLastRecording()

@@ -51,14 +51,13 @@ namespace Facebook.Unity
         public static FacebookAccount Account = new FacebookAccount();
         /// <summary>Every score posted to /me/scores, in order.</summary>
         public static readonly List<string> PostedScores = new List<string>();
-        public static readonly List<string> AppEvents = new List<string>();
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
         /// <summary>A new process's SDK: not initialised, nobody logged in; the graph serves profile pictures.</summary>
         public static void Reset()
         {
-            Account = new FacebookAccount(); PostedScores.Clear(); AppEvents.Clear(); IsInitialized = false; AccessToken.CurrentAccessToken = null;
+            Account = new FacebookAccount(); PostedScores.Clear(); IsInitialized = false; AccessToken.CurrentAccessToken = null;
             WWW.Handlers["graph.facebook.com"] = url => url.AbsolutePath.EndsWith("/picture") ? (Png.Blank(120, 120), null) : (null, "404 Not Found");
         }
 
@@ -70,13 +69,13 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
-            if (!IsInitialized) throw new InvalidOperationException("FB.Init must be called first");
+            if (!IsInitialized) throw new InvalidOperationException("login asked for before the SDK was set up");
             AccessToken.CurrentAccessToken = new AccessToken { UserId = Account.Id };
             Debug.Log("[Facebook] logged in as " + Account.Name);
             callback?.Invoke(new Result { AccessToken = AccessToken.CurrentAccessToken, RawResult = JsonSerializer.Serialize(new { user_id = Account.Id }) });
         }
         public static void ActivateApp() { }
-        public static void LogAppEvent(string name, float? value = null, Dictionary<string, object> parameters = null) => AppEvents.Add(name);
+        public static void LogAppEvent(string name, float? value = null, Dictionary<string, object> parameters = null) { }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {

@@ -61,10 +61,6 @@ namespace GameSparks.Api.Responses
     }
 }
 
-namespace GameSparks.Api
-{
-}
-
 namespace GameSparks.Api.Requests
 {
     using GameSparks.Api.Responses;

@@ -28,7 +28,7 @@ namespace UnityEngine
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
-        public Vector2 position; public Vector2 deltaPosition; public TouchPhase phase; public int fingerId; public int tapCount;
+        public Vector2 position; public Vector2 deltaPosition; public TouchPhase phase;
     }
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Menu = 319 }
 
@@ -40,7 +40,6 @@ namespace UnityEngine
         public static int touchCount => current.Count;
         public static Touch GetTouch(int i) => current[i];
         public static bool GetKeyDown(KeyCode k) => keys.Contains(k);
-        public static bool GetKey(KeyCode k) => keys.Contains(k);
         /// <summary>The host's touch for the next frame.</summary>
         public static void SetTouch(Touch t) => current.Add(t);
         public static void SetKeyDown(KeyCode k) => keys.Add(k);
@@ -174,13 +173,11 @@ namespace UnityEngine
             bytes = body ?? new byte[0];
             error = err;
         }
-        public void Dispose() { }
     }
 
     public static class Debug
     {
         public static void Log(object message) => Engine.Log(message?.ToString());
-        public static void LogWarning(object message) => Engine.Log("Warning: " + message);
         public static void LogError(object message) => Engine.Log("Error: " + message);
         public static void LogException(Exception e) { Engine.Errors.Add(e); Engine.Log("Exception: " + e); }
     }

@@ -53,7 +53,7 @@ namespace UnityEngine
             Time.Reset(); Input.Clear(); PlayerPrefs.Reload(); Physics.Reset(); WWW.Handlers.Clear();
             SceneManagement.SceneManager.ClearEvents();
             ObjectPoolExtensions.Reset(); Facebook.Unity.FB.Reset(); Everyplay.Reset(); Unibiller.Reset(); GameSparks.Core.GameServer.Reset();
-            Analytics.Analytics.Events.Clear(); Social.Active = new LocalLeaderboards(); AudioListener.volume = 1; Application.systemLanguage = SystemLanguage.English;
+            Social.Active = new LocalLeaderboards(); AudioListener.volume = 1; Application.systemLanguage = SystemLanguage.English;
             foreach (var asm in gameAssemblies)
                 foreach (var t in asm.GetTypes().Where(t => !t.IsGenericTypeDefinition))
                     foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => !f.IsLiteral && !f.IsInitOnly))
@@ -79,13 +79,12 @@ namespace UnityEngine
 
         public static void LoadLevel(string name) => pendingLoad = name;
         internal static string SceneName(int index) => scenes.FirstOrDefault(s => s.Value.index == index).Key;
-        public static string PendingLoad => pendingLoad;
 
         /// <summary>Loads a scene now: unloads every scene object not kept, builds the new one, wakes it, raises sceneLoaded and OnLevelWasLoaded.</summary>
         public static void LoadNow(string name)
         {
             pendingLoad = null;
-            if (!scenes.TryGetValue(name, out var sc)) { Debug.LogError("Scene '" + name + "' couldn't be loaded: it is not in the build"); return; }
+            if (!scenes.TryGetValue(name, out var sc)) { Debug.LogError("No scene named " + name + " is registered"); return; }
             foreach (var g in objects.Where(g => g.scene == Current && g.transform.parent == null).ToList()) DestroyNow(g);
             Current = new Slot(name, sc.index);
             deferDepth++;
@@ -190,7 +189,7 @@ namespace UnityEngine
         // ---- Instantiate ----
         internal static Object Clone(Object original, (Vector3 pos, Quaternion rot)? at)
         {
-            if (original is null) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (original is null) throw new ArgumentException("Instantiate was handed no object to copy.");
             var srcGo = original is Component oc ? oc.gameObject : original as GameObject;
             if (srcGo == null) return original;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -372,7 +371,7 @@ namespace UnityEngine
                 invokes.Remove(inv);
                 if (inv.b.destroyed) continue;
                 if (inv.repeat >= 0) invokes.Add((inv.b, inv.m, inv.due + Math.Max(inv.repeat, 0.0001f), inv.repeat));
-                if (!Call(inv.b, inv.m)) Debug.LogError("Trying to Invoke method: " + inv.b.GetType().Name + "." + inv.m + " couldn't be called.");
+                if (!Call(inv.b, inv.m)) Debug.LogError("Invoke found no method " + inv.m + " on " + inv.b.GetType().Name);
             }
             foreach (var co in coroutines.ToList())
             {

@@ -32,8 +32,6 @@ namespace UnityEngine.SceneManagement
             }
         }
         internal static void ClearEvents() => sceneLoaded = null;
-        public static Scene GetActiveScene() => new Scene(Engine.Current.name, Engine.Current.index);
-        public static void LoadScene(string name) => Engine.LoadLevel(name);
     }
 }
 
@@ -182,12 +180,9 @@ namespace UnityEngine.Analytics
     public enum AnalyticsResult { Ok }
     public static class Analytics
     {
-        /// <summary>Every event sent, kept in order.</summary>
-        public static readonly List<(string name, IDictionary<string, object> data)> Events = new List<(string, IDictionary<string, object>)>();
         public static Gender? UserGender { get; private set; }
         public static AnalyticsResult CustomEvent(string name, IDictionary<string, object> data)
         {
-            Events.Add((name, data));
             Engine.Log("[Analytics] " + name + (data == null ? "" : " " + string.Join(", ", data.Select(kv => kv.Key + "=" + kv.Value))));
             return AnalyticsResult.Ok;
         }
@@ -201,12 +196,10 @@ namespace UnityEngine.Advertisements
     public class ShowOptions { public Action<ShowResult> resultCallback; }
     public static class Advertisement
     {
-        public static int Shown { get; private set; }
         public static bool IsReady() => true;
         public static bool IsReady(string placement) => true;
         public static void Show(string placement, ShowOptions options)
         {
-            Shown++;
             Engine.Log("[Ads] video shown");
             options?.resultCallback?.Invoke(ShowResult.Finished);
         }

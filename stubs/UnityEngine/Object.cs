@@ -59,7 +59,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => activeSelfValue && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic;
         public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
@@ -132,7 +131,7 @@ namespace UnityEngine
         public void SendMessage(string method, object value) => go.SendMessage(method, value);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform _parent;
@@ -162,7 +161,6 @@ namespace UnityEngine
         public Transform root { get { var t = this; while (t._parent != null) t = t._parent; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         public Transform Find(string path) => FindChild(path);
         public Transform FindChild(string path)
         {

@@ -12,8 +12,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5;
-        public float fieldOfView = 60;
-        public Color backgroundColor;
         public float depth;
         public static Camera main => Engine.LiveComponents().OfType<Camera>().FirstOrDefault(c => c.enabledValue && c.gameObject.activeInHierarchy && c.CompareTag("MainCamera"));
         float PixelsPerUnit => Screen.height / (2 * orthographicSize);
@@ -66,7 +64,7 @@ namespace UnityEngine
         public Material[] materials { get { Instance(); return (Material[])sharedMaterials.Clone(); } set { instanced = true; sharedMaterials = (Material[])value.Clone(); } }
     }
     public class MeshRenderer : Renderer { }
-    public class TrailRenderer : Renderer { public float time = 1; public float startWidth = 1; public float endWidth; }
+    public class TrailRenderer : Renderer { public float time = 1; }
 
     public class Texture : Object
     {
