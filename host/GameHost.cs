@@ -103,6 +103,8 @@ namespace Host
             return "scene: " + Application.loadedLevelName + " (time " + Time.time.ToString("F1", CultureInfo.InvariantCulture) + ")\n" +
                 string.Concat(labels.Select(l => "  label " + l.name + ": " + l.text.Replace("\n", " | ") + "\n")) +
                 "  clickable: " + string.Join(", ", clickable.Select(c => c.name).Distinct()) + "\n" +
+                string.Concat(objs.Select(g => g.GetComponent<EggCardHandler>()).Where(c => c != null && c.HeatBar.gameObject.activeInHierarchy)
+                    .Select(c => string.Format(CultureInfo.InvariantCulture, "  card {0}: heat bar {1:P0}\n", c.name, c.HeatBar.fillAmount))) +
                 Fight() +
                 "  audio: volume " + AudioListener.volume + ", music " + Music();
         }
