@@ -52,7 +52,7 @@ namespace Host
             {
                 case "click":
                     var g = Find(arg);
-                    if (g == null) { Console.WriteLine("> nothing active named " + arg); Wait(FrameTime); return true; }
+                    if (g == null) { Console.WriteLine("> nothing on screen named " + arg); Wait(FrameTime); return true; }
                     Engine.Click(g);
                     Wait(FrameTime);
                     return true;
