@@ -57,12 +57,13 @@ namespace Host
                     Wait(FrameTime);
                     return true;
                 case "drag":
-                    var held = Find(arg.Split(' ')[0]);
+                    var dragArgs = arg.Split(' ');
+                    var held = Find(dragArgs[0]);
                     var strip = held?.GetComponent<UIDragScrollView>()?.scrollView;
                     if (strip == null) { Console.WriteLine("> nothing on screen to drag named " + arg); Wait(FrameTime); return true; }
                     held.SendMessage("OnPress", true);
                     Wait(0.1f);
-                    strip.transform.localPosition += new Vector3(float.Parse(arg.Split(' ')[1], CultureInfo.InvariantCulture), 0, 0);
+                    strip.transform.localPosition += new Vector3(float.Parse(dragArgs[1], CultureInfo.InvariantCulture), 0, 0);
                     held.SendMessage("OnPress", false);
                     Wait(FrameTime);
                     return true;

@@ -24,7 +24,6 @@ public class ManuEggCreationHelper : MonoBehaviour
     public void InitWithRace(EggRaceData race, GameObject shownEggModel)
     {
         // Each race gets new cards from the prefab, so nothing of the previous race's cards carries over.
-        OnDestroy();
         foreach (var card in EggCards)
         {
             Destroy(card.gameObject);

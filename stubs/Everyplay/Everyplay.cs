@@ -13,9 +13,8 @@ public static class Everyplay
     public static event UploadDidStartDelegate UploadDidStart;
     public static event UploadDidCompleteDelegate UploadDidComplete;
 
-    public static bool IsRecording { get; private set; }
-    public static bool HasRecording { get; private set; }
-    public static Dictionary<string, object> Metadata { get; private set; } = new Dictionary<string, object>();
+    static bool IsRecording, HasRecording;
+    static Dictionary<string, object> Metadata = new Dictionary<string, object>();
     static Texture2D thumbnailTarget;
     static int videos;
 

@@ -92,7 +92,7 @@ namespace UnityEngine
     public class LocalLeaderboards : ISocialPlatform
     {
         public readonly Dictionary<string, Dictionary<string, long>> Boards = new Dictionary<string, Dictionary<string, long>>();
-        public readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
+        readonly Dictionary<string, double> Achievements = new Dictionary<string, double>();
         readonly User user = new User();
         public ILocalUser localUser => user;
 

@@ -94,11 +94,7 @@ namespace UnityEngine
         /// <summary>The pairs of layers that the project's settings keep from colliding.</summary>
         static HashSet<(int, int)> ignored = new HashSet<(int, int)>();
         internal static void Reset() { gravity = new Vector3(0, -9.81f, 0); touching.Clear(); ignored.Clear(); }
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore) { ignored.Add((layer1, layer2)); ignored.Add((layer2, layer1)); }
-            else { ignored.Remove((layer1, layer2)); ignored.Remove((layer2, layer1)); }
-        }
+        public static void IgnoreLayerCollision(int layer1, int layer2) { ignored.Add((layer1, layer2)); ignored.Add((layer2, layer1)); }
 
         static List<Collider> Colliders() => Engine.LiveComponents().OfType<Collider>().Where(c => c.enabledValue && !c.isTrigger && c.gameObject.activeInHierarchy).ToList();
 
