@@ -82,5 +82,23 @@ namespace Tests
             Assert.True(opponent.Health < opponentHealth);
             Assert.Empty(Object.FindObjectsOfType<PenguenKamikazeHandler>());
         }
+
+        [Fact]
+        public void TheDucksDroppedAtTheOpponentHurtItAndNotTheirOwner()
+        {
+            var play = FightAs(RaceTypes.Duck);
+            var user = GameManager.Instance.EggControllerUser;
+            var opponent = GameManager.Instance.EggControllerOpponent;
+            float userHealth = user.Health, opponentHealth = opponent.Health;
+            GameEventManager.TriggerSuperBarFillUser(1);
+            play.Do("click PowerButton", "wait 0.5");
+            while (EggSuperPowerController.PowerActive)
+            {
+                var target = Camera.main.WorldToScreenPoint(opponent.transform.position);
+                play.Do($"tap {target.x:F0} {target.y:F0}", "wait 0.3");
+            }
+            Assert.Equal(userHealth, user.Health);
+            Assert.True(opponent.Health < opponentHealth);
+        }
     }
 }
