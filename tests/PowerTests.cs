@@ -69,24 +69,12 @@ namespace Tests
             Assert.False(EggSuperPowerController.PowerActive);
         }
 
-        [Fact]
-        public void ThePenguinsHitTheOpponentAndNotTheirOwner()
+        [Theory]
+        [InlineData(RaceTypes.Penguin)]
+        [InlineData(RaceTypes.Duck)]
+        public void ThePowersHitsAimedAtTheOpponentHurtItAndNotTheirOwner(RaceTypes race)
         {
-            var play = FightAs(RaceTypes.Penguin);
-            var user = GameManager.Instance.EggControllerUser;
-            var opponent = GameManager.Instance.EggControllerOpponent;
-            float userHealth = user.Health, opponentHealth = opponent.Health;
-            GameEventManager.TriggerSuperBarFillUser(1);
-            play.Do("click PowerButton", "wait 6");
-            Assert.Equal(userHealth, user.Health);
-            Assert.True(opponent.Health < opponentHealth);
-            Assert.Empty(Object.FindObjectsOfType<PenguenKamikazeHandler>());
-        }
-
-        [Fact]
-        public void TheDucksDroppedAtTheOpponentHurtItAndNotTheirOwner()
-        {
-            var play = FightAs(RaceTypes.Duck);
+            var play = FightAs(race);
             var user = GameManager.Instance.EggControllerUser;
             var opponent = GameManager.Instance.EggControllerOpponent;
             float userHealth = user.Health, opponentHealth = opponent.Health;
@@ -97,8 +85,10 @@ namespace Tests
                 var target = Camera.main.WorldToScreenPoint(opponent.transform.position);
                 play.Do($"tap {target.x:F0} {target.y:F0}", "wait 0.3");
             }
+            play.Do("wait 5");
             Assert.Equal(userHealth, user.Health);
             Assert.True(opponent.Health < opponentHealth);
+            Assert.Empty(Object.FindObjectsOfType<PenguenKamikazeHandler>());
         }
     }
 }
