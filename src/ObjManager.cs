@@ -608,13 +608,13 @@ public class ObjManager : Singleton<ObjManager>
 		SaveCurrentObjective(index);
 		// Saving comes before the targets are set, because only type, level and time are stored.
 		// value1 is worked out again on load.
-		ResetObjectiveValue(chosenObjective);
 
 		// At level 1 a new FightXTimesTotal needs only one fight.
 		if(CurrentLevel < 2 && chosenObjective.Type == ObjTypes.FightXTimesTotal)
 			chosenObjective.value1 = 1;
 		else
 			SetObjectiveValues(index);
+		ResetObjectiveValue(chosenObjective);
 	}
 
 	void SetDailyComplete()

@@ -5,7 +5,12 @@ namespace Tests
 {
     public class AfterMatchTests
     {
-        static Play Fight() => Play.Menu(() => ObjManager.CurrentLevel = 2).Fight();
+        /// <summary>A level-2 player's fight, with every objective slot on the finished-daily placeholder, so no objective pays during the match.</summary>
+        static Play Fight() => Play.Menu(() =>
+        {
+            ObjManager.CurrentLevel = 2;
+            System.Array.Fill(ObjManager.Instance.CurrentObjectiveList, ObjManager.Instance.DailyCompleteObj);
+        }).Fight();
 
         /// <summary>Wins the match by two cracks and waits for the tally to end.</summary>
         static Play WinMatch(Play play)

@@ -41,9 +41,10 @@ namespace Tests
             var user = GameManager.Instance.EggControllerUser;
             var opponent = GameManager.Instance.EggControllerOpponent;
             opponent.GetComponentInChildren<EggAIDiveKick>().enabled = false;
-            // The player keeps 70% of its health, the opponent 80% of a smaller health: fewer points, a larger share.
+            // The player keeps 70% of its health at most, the opponent 80% of half the player's: fewer points, a larger share.
             user.healthReduce(new EggController.HealthReductionMessage(user.MaxHealth * 3 / 10, user.transform.position));
-            opponent.healthReduce(new EggController.HealthReductionMessage(opponent.MaxHealth / 5, opponent.transform.position));
+            opponent.MaxHealth = user.Health / 2;
+            opponent.healthReduce(new EggController.HealthReductionMessage(opponent.Health - opponent.MaxHealth * 4 / 5, opponent.transform.position));
             Assert.True(opponent.Health < user.Health);
             while (GameManager.GameInProgress) play.Do("wait 1");
             Assert.Equal(0, GameManager.TimeReaminingForEndOfRound);

@@ -92,6 +92,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewRaceDailyIsNotDoneByFightsSavedWithItsRace()
+        {
+            var play = Menu();
+            var manager = ObjManager.Instance;
+            ObjManager.CurrentLevel = 4;
+            manager.DailyObjectiveList = Array.FindAll(manager.DailyObjectiveList, x => x.Type == Types.FightWithRace);
+            manager.CurrentObjectiveList[0] = manager.DailyCompleteObj;
+            foreach (RaceTypes race in Enum.GetValues(typeof(RaceTypes)))
+                CryptoPlayerPrefs.SetInt("FigWR" + race, 5);
+            CryptoPlayerPrefs.SetLong("DailyGivenTime", DateTime.Now.AddDays(-2).Ticks);
+            play.Do("pause", "resume");
+            Assert.Equal(Types.FightWithRace, manager.CurrentObjectiveList[0].Type);
+            Assert.False(manager.CheckAndRewardObjectiveCompletion());
+        }
+
+        [Fact]
         public void ReachingARacesLevelOffersItsUnlock()
         {
             var play = Menu();
