@@ -66,7 +66,8 @@ public class FacebookManager : Singleton<FacebookManager> {
     }
 
     void Start() {
-
+        Prime31.Twitter.loginSucceededEvent += HandleloginSucceededEvent;
+        Prime31.Twitter.tweetSheetCompletedEvent += TweetSheetCompletedEventHandler;
 
         // A cached picture is raised as received at startup, before any login.
         ProfilePic = LoadTexture(ProfilePicPath, DefaultProfilePic);
@@ -310,8 +311,12 @@ public class FacebookManager : Singleton<FacebookManager> {
 
     public void SharePostOnTwitter() {
       print("Sharing on twitter");
-        
-       
+        // Without a login this asks for one; HandleloginSucceededEvent shares once it succeeds.
+        if (Prime31.Twitter.isLoggedIn()) {
+            Prime31.Twitter.showTweetComposer(GetSocialMessege());
+        } else {
+            Prime31.Twitter.showLoginDialog();
+        }
     }
 
     void FacebookPostCallback(IShareResult result) {

@@ -94,6 +94,18 @@ namespace Tests
         }
 
         [Fact]
+        public void TheTwitterItemLogsInTweetsAndPaysItsEnergyOnce()
+        {
+            Play.Menu();
+            var tweet = StoreManager.Instance.StoreEnergyItems.First(i => i.Sponsor == StoreManager.StoreItemObject.SponsorType.Twitter);
+            int energy = UserManager.EnergyCount, shares = CryptoPlayerPrefs.GetInt("ShareOnTwitter");
+            StoreManager.Instance.BuyItem(tweet);
+            Assert.Equal(energy + tweet.Amonth, UserManager.EnergyCount);
+            Assert.False(tweet.Available);
+            Assert.Equal(shares + 1, CryptoPlayerPrefs.GetInt("ShareOnTwitter"));
+        }
+
+        [Fact]
         public void ASharedItemIsNotAvailableAgainBeforeItsDays()
         {
             var play = new Play(tutorialDone: true).Do("wait 6", "click LoginFacebook", "wait 2");

@@ -52,7 +52,7 @@ namespace UnityEngine
             Current = new Slot("", -1);
             Time.Reset(); Input.Clear(); PlayerPrefs.Reload(); Physics.Reset(); WWW.Handlers.Clear();
             SceneManagement.SceneManager.ClearEvents();
-            ObjectPoolExtensions.Reset(); Facebook.Unity.FB.Reset(); Everyplay.Reset(); Unibiller.Reset(); GameSparks.Core.GameServer.Reset();
+            ObjectPoolExtensions.Reset(); Facebook.Unity.FB.Reset(); Prime31.Twitter.Reset(); Everyplay.Reset(); Unibiller.Reset(); GameSparks.Core.GameServer.Reset();
             Social.Active = new LocalLeaderboards(); AudioListener.volume = 1; Application.systemLanguage = SystemLanguage.English;
             foreach (var asm in gameAssemblies)
                 foreach (var t in asm.GetTypes().Where(t => !t.IsGenericTypeDefinition))
