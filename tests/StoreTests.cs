@@ -94,7 +94,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheTwitterItemLogsInTweetsAndPaysItsEnergyOnce()
+        public void TheTwitterItemPaysItsEnergyOnceAndCountsTheShare()
         {
             Play.Menu();
             var tweet = StoreManager.Instance.StoreEnergyItems.First(i => i.Sponsor == StoreManager.StoreItemObject.SponsorType.Twitter);
