@@ -73,6 +73,12 @@ public class EggCardHandler : MonoBehaviour
     {
         isOpponentCard = OpponentCard;
         EggGuyInside = eggGuy;
+        // A card shown again with another fighter drops the locked look of the last one.
+        Locked = false;
+        foreach (var t in LockedItemList)
+        {
+            t.SetActive(false);
+        }
         if (eggGuy.isBought || OpponentCard)
         {
             foreach (var t in ClearItemList)

@@ -9,11 +9,21 @@ public class FacebookInfoGuiHandle : MonoBehaviour
     
     private void Start()
     {
-        FacebookManager.FacebookPictureReceived += () => FacebookPic.mainTexture = FacebookManager.ProfilePic;
+        FacebookManager.FacebookPictureReceived += ShowPicture;
         // The picture may already be loaded before this panel starts.
         if (FacebookManager.ProfilePic != null)
         {
             FacebookPic.mainTexture = FacebookManager.ProfilePic;
         }
+    }
+
+    private void OnDestroy()
+    {
+        FacebookManager.FacebookPictureReceived -= ShowPicture;
+    }
+
+    private void ShowPicture()
+    {
+        FacebookPic.mainTexture = FacebookManager.ProfilePic;
     }
 }

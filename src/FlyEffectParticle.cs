@@ -10,7 +10,7 @@ public class FlyEffectParticle : FlyEffectHelper
 	ParticleSystem[] particles; 
 
 	// Use this for initialization
-	void Start () {
+	void Awake () {
 		List<ParticleSystem> list = new List<ParticleSystem>(GetComponents<ParticleSystem>());
 		// GetComponentsInChildren includes this object too, so its own systems are listed twice.
 		list.AddRange(GetComponentsInChildren<ParticleSystem>());
@@ -32,7 +32,7 @@ public class FlyEffectParticle : FlyEffectHelper
 	
 	public override void StopEffect()
 	{
-		// Guards against StopEffect being called before Start has filled the array.
+		// Guards against StopEffect being called before Awake has filled the array.
 		if(particles != null)
 		foreach(var particle in particles)
 		{

@@ -266,8 +266,8 @@ public class GameCenterManager : Singleton<GameCenterManager>
 
   public void SendCrackCountAchivement (int killCount)
   {
-    // Progress is kills / 100, e.g. 37 kills gives 0.37; the existing achievement is updated if
-    // found, otherwise a new one is reported.
+    // Progress is kills out of 100 on the 0-100 scale, e.g. 37 kills gives 37 percent; the existing
+    // achievement is updated if found, otherwise a new one is reported.
     string gameCenterAchivementID = "YOUR_ACHIEVEMENT_ID_CRACK_COUNT";
 
     Social.LoadAchievements ((IAchievement[] obj) => {
@@ -275,14 +275,14 @@ public class GameCenterManager : Singleton<GameCenterManager>
       {
         if (ach.id == gameCenterAchivementID)
         {
-          ach.percentCompleted = (killCount / 100f);
+          ach.percentCompleted = killCount;
           ach.ReportProgress (null);
           return;
         }
       }
       IAchievement newAchieve = Social.CreateAchievement ();
       newAchieve.id = gameCenterAchivementID;
-      newAchieve.percentCompleted = (killCount / 100f);
+      newAchieve.percentCompleted = killCount;
       newAchieve.ReportProgress (null);
     });
   }

@@ -239,7 +239,7 @@ public class GameManager : Singleton<GameManager> {
 		
 		// If no egg qualifies, maxEggUsed is -1 and Range(0,0) still returns index 0.
 		SpawnOpponent(EggTypeManager.Instance.ListOfAllEggsTotal[UnityEngine.Random.Range(0,maxEggUsed+1)]);
-		Invoke("ReleaseOpponentEgg", EggPopDuration);
+		Invoke("ReleaseOpponentEgg", EggPopDuration + timeDelayForCameraReadyAndStartGame);
 		EggControllerOpponent.eggRotateController.MakeTornodoEffect();
 
 		Singleton<MapMainHandler>.Instance.PlayEggRiseEffect();

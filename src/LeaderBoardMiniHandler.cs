@@ -36,6 +36,12 @@ public class LeaderBoardMiniHandler : MonoBehaviour
         base.Invoke("UpdateText", 2f);
     }
 
+    private void OnDestroy()
+    {
+        GameCenterManager.RankingChanged -= new GameEventManager.GameEvent(this.UpdateText);
+        FacebookManager.LanguageChanged -= new FacebookManager.EventHandler(this.UpdateText);
+    }
+
     private void UpdateText()
     {
         if (GameCenterManager.RankingReady && (Application.loadedLevelName == "MainMenu01"))

@@ -96,22 +96,20 @@ public class MusicManager : Singleton<MusicManager>
             Singleton<MainMenuHandler>.Instance.SoundButton.transform.GetChild(0).GetComponent<UI2DSprite>().sprite2D =
             Singleton<MainMenuHandler>.Instance.SoundIcons[On ? 0 : 1];
         }
-        if (!On)
-        {
-            SetMusicOn(false);
-        }
+        // Music follows sound, from the player's saved choice, which stays as it is.
+        SetMusicOn(PlayerPrefs.GetInt("PlayMusic", 1) == 1);
     }
     public void StopMusicForVersus()
     {
         MusicPlayer.Stop();
     }
     /// <summary>
-    /// Reapplies the current music state so the intro clip starts only if music is on.
+    /// Reapplies the saved music choice so the intro clip starts only if music is on.
     /// </summary>
     public void PlayEndGameMusic()
     {
         MusicPlayer.clip = IntroMusic;
-        SetMusicOn(IsMusicOn);
+        SetMusicOn(PlayerPrefs.GetInt("PlayMusic", 1) == 1);
     }
     /// <summary>
     /// load level backgrouddn musc clip
@@ -148,9 +146,9 @@ public class MusicManager : Singleton<MusicManager>
         {
             MusicPlayer.clip = changeMusic;
         }
-        // Called every time so music restarts after a level change and still obeys the level-0 and
-        // sound rules.
-        SetMusicOn(IsMusicOn);
+        // Called every time with the saved choice so music restarts after a level change and still
+        // obeys the level-0 and sound rules.
+        SetMusicOn(PlayerPrefs.GetInt("PlayMusic", 1) == 1);
         LastSceneName = arg0.name;
     }
     #endregion

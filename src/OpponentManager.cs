@@ -33,8 +33,8 @@ public class OpponentManager : Singleton<OpponentManager>
 
     public void SelectRandomOpponent()
     {
-        // Index 0 must exist, so this throws on an empty list rather than taking the null branch.
-        var opponent = OpponentList[0];
+        // An empty list gives null, which asks for a refill and keeps the current opponent.
+        var opponent = OpponentList.FirstOrDefault();
         if (opponent == null)
         {
             StartCoroutine(GetPlayerListFromParse());

@@ -56,14 +56,15 @@ public class ProfileBarController : MonoBehaviour
 
 	void OnEnable()
 	{
-		// The material is shared, so this offset applies to every renderer using it, not just this
-		// bar.
-		GetComponent<Renderer>().sharedMaterial.mainTextureOffset = Vector2.one;
+		// Each bar writes its own material instance, so bars sharing a material keep their own fill.
+		GetComponent<Renderer>().material.mainTextureOffset = Vector2.one;
+		// Makes the next Update apply the fill again over this offset.
+		previousFillRate = -1;
 	}
 	
 	void OnDisable()
 	{
-		GetComponent<Renderer>().sharedMaterial.mainTextureOffset = Vector2.zero;
+		GetComponent<Renderer>().material.mainTextureOffset = Vector2.zero;
 	}
 
 	private void Initialize()
@@ -86,11 +87,12 @@ public class ProfileBarController : MonoBehaviour
 		if(initialDelay <= 0f)
 		{
 			
-			// Lerp approaches but rarely reaches the target exactly, so this branch and the
-			// emitter may keep running until float rounding makes the two equal.
+			// Lerp approaches the target, and once a step no longer moves the value the bar takes
+			// the target, so this branch and the emitter stop.
 			if(nextFillRate != currentFillRate)
 			{
-				currentFillRate = Mathf.Lerp(currentFillRate, nextFillRate, smoothnessOfFillingRate);
+				float lerpedFillRate = Mathf.Lerp(currentFillRate, nextFillRate, smoothnessOfFillingRate);
+				currentFillRate = lerpedFillRate == currentFillRate ? nextFillRate : lerpedFillRate;
 				
 				// Particles are switched on only while the bar is moving and back to zero energy
 				// once it stops.
@@ -126,7 +128,7 @@ public class ProfileBarController : MonoBehaviour
 					offsetAccordingToFillRate = Mathf.Clamp01(currentFillRate) - 1;
 					transform.localPosition = initialLocalPosition + offsetVectorPosition +
 										new Vector3(-1 * offsetAccordingToFillRate * transform.localScale.x * multiplierScale, 0f, 0f);
-					GetComponent<Renderer>().sharedMaterial.mainTextureOffset = new Vector2(offsetAccordingToFillRate, 0f);				
+					GetComponent<Renderer>().material.mainTextureOffset = new Vector2(offsetAccordingToFillRate, 0f);				
 				}
 				else if(fillingDirection == BarFillingDirection.rightToLeft)
 				{
@@ -135,7 +137,7 @@ public class ProfileBarController : MonoBehaviour
 					offsetAccordingToFillRate = Mathf.Clamp01(currentFillRate);
 					transform.localPosition = initialLocalPosition + offsetVectorPosition +
 										new Vector3(offsetAccordingToFillRate * transform.localScale.x * multiplierScale, 0f, 0f);
-					GetComponent<Renderer>().sharedMaterial.mainTextureOffset = new Vector2(1 - offsetAccordingToFillRate, 0f);
+					GetComponent<Renderer>().material.mainTextureOffset = new Vector2(1 - offsetAccordingToFillRate, 0f);
 				}
 				else
 				{
@@ -203,9 +205,8 @@ public class ProfileBarController : MonoBehaviour
 		if(isEchoLoginColorChanger)
 		{
 			changeColor = false;
-			// Restores the colour on the shared material, though the cycling writes to the
-			// per-object material instance.
-			GetComponent<Renderer>().sharedMaterial.SetVector("_Color",initialColor);
+			// Restores the colour on the per-object material instance that the cycling writes to.
+			GetComponent<Renderer>().material.SetVector("_Color",initialColor);
 		}			
     }
 };

@@ -37,9 +37,9 @@ public class SnapPanel : MonoBehaviour
             // Drag speed in units per second, positive when dragged left. Over 500 advances one
             // card and under -500 goes back one.
             float num = (localPositionTouchDown.x - localPositionTouchUp.x) / (timeTouchUp - timeTouchDown);
-            // Rounds to the nearest card. For example, x = -350 with CellWidth 200 gives 1.75 +
-            // 0.5, which is index 2.
-            int index = (int)((Mathf.Abs(DraggablePanel.localPosition.x) / CellWidth) + 0.5f);
+            // Rounds to the nearest card, measured from Offset. For example, x = -350 with CellWidth
+            // 200 and no offset gives 1.75 + 0.5, which is index 2; right of the first card is below 0.
+            int index = (int)(((Offset - DraggablePanel.localPosition.x) / CellWidth) + 0.5f);
             if (num > 500f)
             {
                 index++;

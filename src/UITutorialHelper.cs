@@ -74,13 +74,15 @@ public class UITutorialHelper : Singleton<UITutorialHelper>
 
     /// <summary>
     /// Ends the tutorial from any phase, so every object it destroys is null-checked in case the
-    /// intro coroutine has not spawned it yet.
+    /// intro coroutine has not spawned it yet; the intro is stopped.
     /// </summary>
     public void MenuPressed()
     {
         InputEggController.ControllerIsPaused = false;
 
         phase = TutorialPart.Done;
+        // Stops the intro, so it spawns nothing once the tutorial has ended.
+        StopAllCoroutines();
 
         if(FingerSprite != null)
             Destroy(FingerSprite.gameObject);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -49,7 +50,13 @@ namespace Tests
             Assert.Equal(1, MatchManager.EndlessCrackCounts[race]);
             Assert.Equal(1, MatchManager.EndlessTotalEggCount);
             Assert.True(GameManager.GameInProgress);
-            play.Do("wait 5");
+            while (ReferenceEquals(cracked, GameManager.Instance.EggControllerOpponent)) play.Do("wait 0.1");
+            // The new egg rises from below for 2.5 s after a 1 s delay, held out of physics till then.
+            float spawned = Time.time;
+            while (Time.time < spawned + 3) play.Do("wait 0.1");
+            Assert.True(GameManager.Instance.EggObjectOpponent.GetComponent<Rigidbody>().isKinematic);
+            play.Do("wait 1");
+            Assert.False(GameManager.Instance.EggObjectOpponent.GetComponent<Rigidbody>().isKinematic);
             Assert.NotSame(cracked, GameManager.Instance.EggControllerOpponent);
             Assert.True(cracked == null);
             Assert.True(GameManager.Instance.EggControllerOpponent.Health > 0);
@@ -77,6 +84,10 @@ namespace Tests
             Assert.Equal(total.ToString(), end.TotalPriceLabel.text);
             Assert.Equal(gold + total, UserManager.GoldCount);
             Assert.Contains("%2", end.EndlessModeAmonthLabel.text);
+            // The crack count achievement is out of 100 cracks, on its 0-100 scale.
+            double progress = -1;
+            Social.LoadAchievements(all => progress = all.Single(a => a.id == "YOUR_ACHIEVEMENT_ID_CRACK_COUNT").percentCompleted);
+            Assert.Equal(MatchManager.EndlessTotalEggCount, progress);
         }
     }
 }

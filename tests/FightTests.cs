@@ -50,6 +50,7 @@ namespace Tests
             Assert.Equal(0, GameManager.TimeReaminingForEndOfRound);
             Assert.False(MatchManager.LastWinnerWasUser);
             Assert.Equal("TimeOutTexture", FightTextController.Instance.FightTextSprite.sprite2D.name);
+            Assert.Equal(user.Health / user.MaxHealth, MatchCountShowHandler.Instance.PlayerHealthBar.getFillRate());
         }
 
         [Fact]

@@ -55,7 +55,8 @@ namespace Tests
             Assert.False(MusicManager.Instance.IsMusicOn);
             Assert.Equal(SystemLanguage.Turkish, FacebookManager.LanguageToUse);
             Assert.Equal("MusicIcons1", MainMenuHandler.Instance.MusicButton.transform.GetChild(0).GetComponent<UI2DSprite>().sprite2D.name);
-            play.Do("click LoginGuest", "wait 2", "click SideMenuButton", "wait 1", "click SoundButton", "click MusicButton");
+            // Sound back on brings the music back: the player's music choice was kept.
+            play.Do("click LoginGuest", "wait 2", "click SideMenuButton", "wait 1", "click SoundButton");
             Assert.Equal(1, AudioListener.volume);
             Assert.True(MusicManager.Instance.GetComponent<AudioSource>().isPlaying);
         }

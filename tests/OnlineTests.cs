@@ -52,6 +52,16 @@ namespace Tests
         }
 
         [Fact]
+        public void WithNoPlayersOnEitherServerTheFightIsWithTheLocalOpponent()
+        {
+            var play = Play.Menu(() => GameServer.Players.Clear()).Race("Chicken");
+            var local = OpponentManager.Instance.CurrentOpponent;
+            play.Do("click EggCard0/Button", "wait 1", "click FightButton", "wait 6");
+            Assert.Equal("GameScene01", play.Scene);
+            Assert.Same(local, OpponentManager.Instance.CurrentOpponent);
+        }
+
+        [Fact]
         public void TheBestRankAmongTheOtherPlayersScoresIsShown()
         {
             var play = new Play(tutorialDone: true).Do("wait 1");

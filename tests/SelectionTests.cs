@@ -15,7 +15,8 @@ namespace Tests
         [Fact]
         public void ABoughtRaceOpensItsFightersAndABoughtFighterOpensTheFightButton()
         {
-            var play = Menu(0).Race("Chicken");
+            // A flick right past the first race stays on it.
+            var play = Menu(0).Do("click PlayButton", "wait 2", "drag ChickenCard 1000", "wait 2", "click ChickenCard", "wait 1");
             Assert.Equal(Stage.EggSelect, MainMenuHandler.Instance.CurrentStage);
             Assert.Equal("Chicken", GameObject.Find("NameLabel").GetComponent<UILabel>().text);
             var chicken = Play.One<EggTypeManager>().EggRace[0];

@@ -53,6 +53,15 @@ namespace Tests
             Assert.Single(Object.FindObjectsOfType<ObjManager>());
             play.Do("click MenuButton", "click YesButton", "wait 1");
             Assert.Equal("MainMenu01", play.Scene);
+            Assert.DoesNotContain(GameCenterManager.RankingChanged.GetInvocationList(), d => d.Target is Object o && o == null);
+        }
+
+        [Fact]
+        public void TheMenuBeforeTheFirstPromptEndsTheTutorialWithoutIt()
+        {
+            var play = new Play().Do("wait 8", "click ClickToButton", "wait 3", "click MenuButton", "click NoButton", "wait 3");
+            Assert.False(TutorialManager.TutorialInAction);
+            Assert.Null(GameObject.Find("TutorialLabelPref(Clone)"));
         }
     }
 }

@@ -221,6 +221,7 @@ namespace UnityEngine
         public void CancelInvoke() => Engine.CancelInvoke(this, null);
         public void CancelInvoke(string method) => Engine.CancelInvoke(this, method);
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public sealed class Coroutine : YieldInstruction
