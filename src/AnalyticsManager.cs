@@ -92,9 +92,8 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 
     private void HandleObjSkipped(ObjectiveHolder level)
     {
-        // The division is integer before the cast, so this rounds down to a multiple of 20, e.g.
-        // level 45 gives 40.
-        int lvlrange = Mathf.CeilToInt((float)(level.LevelStarted / 20))*20;
+        // Rounds up to a multiple of 20, e.g. level 45 gives 60.
+        int lvlrange = Mathf.CeilToInt((float)level.LevelStarted / 20)*20;
         // Turns seconds into whole minutes, e.g. 150 seconds gives 2.
         int minstocomplete = (int)(TotalGamePlay - level.ObjectiveStartTime) /60;
         
@@ -104,7 +103,7 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 
     private void HandleLevelComplete(ObjectiveHolder level)
     {
-        int lvlrange = Mathf.CeilToInt((float)(level.LevelStarted / 20))*20;
+        int lvlrange = Mathf.CeilToInt((float)level.LevelStarted / 20)*20;
         int minstocomplete = (int)(TotalGamePlay - level.ObjectiveStartTime) /60;
         string eventname =  "ObjComplete:" + level.Type;
         AddCredit(eventname, new Dictionary<string, object> { { "levelrange",lvlrange },{"MinsToComplete",minstocomplete}});

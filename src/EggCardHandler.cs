@@ -159,7 +159,8 @@ public class EggCardHandler : MonoBehaviour
 
    public void CheckHeat()
     {
-        if (EggGuyInside == null)
+        // An opponent card keeps the random heat it was shown with.
+        if (EggGuyInside == null || isOpponentCard)
         {
             return;
         }

@@ -56,15 +56,14 @@ public class EveryplayHelper : Singleton<EveryplayHelper> {
             RewardCanBeGiven = false;
         }
 
-        if (VideoUploadComplete != null) {
-            VideoUploadComplete();
-        }
-
 
         AnalyticsManager.AddCredit("EveryPlay:UploadDidStart");
     }
 
     void HandleUploadDidComplete(int videoId) {
+        if (VideoUploadComplete != null) {
+            VideoUploadComplete();
+        }
         AnalyticsManager.AddCredit("EveryPlay:UploadDidComplete");
     }
 

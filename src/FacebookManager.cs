@@ -151,6 +151,8 @@ public class FacebookManager : Singleton<FacebookManager> {
     }
 
     void FacebookDataCallBack(IGraphResult result) {
+        // An error reply keeps the profile already held.
+        if (!string.IsNullOrEmpty(result.Error)) return;
         var response = result.RawResult;
         ParseFacebookData(response);
         // The raw reply is cached so the next start can parse it offline.
@@ -194,11 +196,11 @@ public class FacebookManager : Singleton<FacebookManager> {
     public static string ParseUnicodeEscapes(string escapedString) {
         // Replace C# escaped characters
         string output = escapedString
-            .Replace("\\\\", "\\") // Unescape double backslashes
             // Double backslash can erroneously suppress single-char escapes,
             // so use the private char \uF00B to signify that a double-backslash
             // string was there
-            .Replace("\\\\", "\uF00B");
+            .Replace("\\\\", "\uF00B")
+            .Replace("\\\\", "\\"); // Unescape double backslashes
 
         // Replace C# Unicode character references with proper characters
         output =
@@ -350,7 +352,7 @@ public class FacebookManager : Singleton<FacebookManager> {
 
         if (result != null) {
             // A reply holding "cancelled" pays nothing; a "request" reply pays per invited friend.
-            var dict = Json.Deserialize(result.RawResult) as Dictionary<string, object>;
+            var dict = Json.Deserialize(result.RawResult) as Dictionary<string, object> ?? new Dictionary<string, object>();
             object obj = 0;
             if (dict.TryGetValue("cancelled", out obj)) {
                 Debug.Log("Request cancelled");

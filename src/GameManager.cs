@@ -194,8 +194,9 @@ public class GameManager : Singleton<GameManager> {
 		
 		AssignEggToEggBase(EggObjectOpponent, guyInRace);
 		
-		// Tints the opponent when both players use the same egg, so the two can be told apart.
-		if(guyInRace == UserManager.Instance.ChoosenEggGuy){
+		// Tints the opponent when both players use the same egg, so the two can be told apart; the
+		// tutorial's user egg is another one.
+		if(guyInRace == UserManager.Instance.ChoosenEggGuy && !TutorialManager.TutorialInAction){
 			MeshRenderer MRFullModel = EggControllerOpponent.EggFullObject.GetComponentInChildren<MeshRenderer>();
 			MRFullModel.materials[0].color = SameEggOpponentColor;
 		}

@@ -200,6 +200,8 @@ public class MainMenuHandler : Singleton<MainMenuHandler>
         yield return new WaitForSeconds(.5f);
         LoginButtons.SetActive(false);
         PlayButtons.SetActive(true);
+        // The play buttons are the Start stage, also after Back led to LogIn.
+        CurrentStage = MenuStages.Start;
 
         OpenPlayPolePanel(true, .5f);
         yield return new WaitForSeconds(.7f);

@@ -32,9 +32,8 @@ public class ObjectiveHolder
 		{ 
 			if(ObjectiveType == ObjectiveGroupType.Daily)
 			{
-				// Integer division runs before the ceiling, so it rounds down. Example: level 19
-				// gives 5+1 = 6.
-				return 5 + Mathf.CeilToInt(LevelStarted / 10);
+				// Rounds the level's tens up. Example: level 19 gives 5+2 = 7.
+				return 5 + Mathf.CeilToInt(LevelStarted / 10f);
 			}
 			else
 			{

@@ -99,8 +99,8 @@ public class OpponentManager : Singleton<OpponentManager>
         int myLevel = ObjManager.CurrentLevel;
         JSONObject myJson = new JSONObject(JSONObject.Type.OBJECT);
         // Level window for server opponents; at level 15 this asks for levels 10 to 30, and the
-        // window never starts below 10 or ends above 50.
-        int minLevel = Math.Max(10, myLevel - NumberOfOpponentsToKeep);
+        // window stays within 10 to 50.
+        int minLevel = Mathf.Clamp(myLevel - NumberOfOpponentsToKeep, 10, 50);
         int maxLevel = Mathf.Clamp(myLevel * 2, NumberOfOpponentsToKeep, 50);
         int limit = NumberOfOpponentsToKeep;
 
@@ -248,7 +248,7 @@ public class OpponentHolder
         FullName = name;
         Difficulty = GetDifficulty();
         // Same level window as the server pull, so offline opponents sit in the same range.
-        int minLevel = Math.Max(10, level - 20);
+        int minLevel = Mathf.Clamp(level - 20, 10, 50);
         int maxLevel = Mathf.Clamp(level * 2, 20, 50);
         Level = UnityEngine.Random.Range(minLevel, maxLevel);
 

@@ -46,7 +46,7 @@ public class TutorialManager : MonoBehaviour {
         UIEventListener.Get(ClickToButton.gameObject).onClick += ButtonClicked;
     }
 
-    void OnDestoy()
+    void OnDestroy()
     {
         UIEventListener.Get(ClickToButton.gameObject).onClick -= ButtonClicked;
     }
