@@ -38,7 +38,8 @@ public class SnapPanel : MonoBehaviour
             // card and under -500 goes back one.
             float num = (localPositionTouchDown.x - localPositionTouchUp.x) / (timeTouchUp - timeTouchDown);
             // Rounds to the nearest card, measured from Offset. For example, x = -350 with CellWidth
-            // 200 and no offset gives 1.75 + 0.5, which is index 2; right of the first card is below 0.
+            // 200 and no offset gives 1.75 + 0.5, which is index 2; right of the first card gives
+            // less than 0.
             int index = (int)(((Offset - DraggablePanel.localPosition.x) / CellWidth) + 0.5f);
             if (num > 500f)
             {
